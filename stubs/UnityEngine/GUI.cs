@@ -38,7 +38,7 @@ namespace UnityEngine
 		public Color color;
 		public override string ToString()
 		{
-			string what = texture != null ? "<" + texture + ">" : "\"" + text + "\"";
+			string what = texture != null || text == null ? "<" + (texture ?? "none") + ">" : "\"" + text + "\"";
 			if (text != null && texture != null) what += " \"" + text + "\"";
 			string tint = color.r == 1 && color.g == 1 && color.b == 1 && color.a == 1 ? "" : " " + color;
 			return kind + " " + what + " @" + rect + tint;

@@ -46,13 +46,19 @@ namespace UnityEngine
 		}
 
 		/// <summary>Diagonal inertia of the body's first box collider, in local axes.</summary>
-		Vector3 ApplyInverseInertia(Vector3 worldTorque)
+		internal Vector3 ApplyInverseInertia(Vector3 worldTorque)
 		{
 			var box = GetComponentsInChildren<BoxCollider>().FirstOrDefault(b => !b.isTrigger);
 			Vector3 s = box != null ? Vector3.Scale(box.size, box.transform.lossyScale) : Vector3.one;
 			Vector3 inertia = new Vector3(s.y * s.y + s.z * s.z, s.x * s.x + s.z * s.z, s.x * s.x + s.y * s.y) * (mass / 12f);
 			Vector3 local = transform.InverseTransformDirection(worldTorque);
 			return transform.TransformDirection(new Vector3(local.x / inertia.x, local.y / inertia.y, local.z / inertia.z));
+		}
+
+		internal void ApplyImpulse(Vector3 impulse, Vector3 point)
+		{
+			velocity += impulse / mass;
+			if (!freezeRotation) angularVelocity += ApplyInverseInertia(Vector3.Cross(point - worldCenterOfMass, impulse));
 		}
 
 		internal void Integrate(float dt)
@@ -93,6 +99,13 @@ namespace UnityEngine
 		internal Vector3 Center { get { return transform.TransformPoint(center); } }
 		internal Vector3 Half { get { Vector3 s = Vector3.Scale(size, transform.lossyScale) * 0.5f; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
 		internal Vector3 Axis(int i) { return transform.rotation * (i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward); }
+
+		internal IEnumerable<Vector3> Corners()
+		{
+			Vector3 c = Center, h = Half;
+			for (int i = 0; i < 8; i++)
+				yield return c + Axis(0) * (i % 2 == 0 ? h.x : -h.x) + Axis(1) * (i / 2 % 2 == 0 ? h.y : -h.y) + Axis(2) * (i / 4 == 0 ? h.z : -h.z);
+		}
 
 		internal bool Contains(Vector3 p)
 		{
@@ -142,7 +155,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		float Radius(Vector3 axis)
+		internal float Radius(Vector3 axis)
 		{
 			Vector3 h = Half;
 			return h.x * Math.Abs(Vector3.Dot(Axis(0), axis)) + h.y * Math.Abs(Vector3.Dot(Axis(1), axis)) + h.z * Math.Abs(Vector3.Dot(Axis(2), axis));
@@ -239,7 +252,7 @@ namespace UnityEngine
 							continue;
 						}
 						Vector3 relative = rb.velocity;
-						Resolve(rb, push);
+						Resolve(rb, own, other, push);
 						if (entered) enters.Add(() => Send(rb.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = relative, collider = other }));
 					}
 				}
@@ -248,14 +261,38 @@ namespace UnityEngine
 			foreach (var enter in enters) enter();
 		}
 
-		/// <summary>Moves the body out along the push and takes away its speed into the surface.</summary>
-		static void Resolve(Rigidbody rb, Vector3 push)
+		/// <summary>
+		/// Moves the body out along the push, then stops its motion into the surface with an impulse
+		/// at the contact point, with friction, so that the contact also turns it.
+		/// </summary>
+		static void Resolve(Rigidbody rb, BoxCollider own, BoxCollider other, Vector3 push)
 		{
-			rb.transform.position += push;
 			Vector3 n = push.normalized;
-			float into = Vector3.Dot(rb.velocity, n);
-			if (into < 0f) rb.velocity -= n * into;
-			rb.angularVelocity *= 0.9f;
+			var inside = own.Corners().Where(other.Contains).ToList();
+			Vector3 point = inside.Count > 0 ? inside.Aggregate(Vector3.zero, (a, b) => a + b) / inside.Count : own.Center - n * own.Radius(n);
+			rb.transform.position += push;
+			point += push;
+			Vector3 v = rb.GetPointVelocity(point);
+			float into = Vector3.Dot(v, n);
+			if (into >= 0f) return;
+			float j = -into / Response(rb, point, n);
+			Vector3 slide = v - n * into;
+			Vector3 impulse = n * j;
+			if (slide.sqrMagnitude > 1e-8f)
+			{
+				Vector3 t = slide.normalized;
+				impulse -= t * Math.Min(slide.magnitude / Response(rb, point, t), friction * j);
+			}
+			rb.ApplyImpulse(impulse, point);
+		}
+
+		const float friction = 0.6f;
+
+		static float Response(Rigidbody rb, Vector3 point, Vector3 dir)
+		{
+			Vector3 r = point - rb.worldCenterOfMass;
+			float turn = rb.freezeRotation ? 0f : Vector3.Dot(dir, Vector3.Cross(rb.ApplyInverseInertia(Vector3.Cross(r, dir)), r));
+			return 1f / rb.mass + turn;
 		}
 
 		static void Send(GameObject go, string message, object arg)
