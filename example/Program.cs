@@ -53,9 +53,11 @@ public static class Host
 				if (w[2] == "press") { button.Press(); Engine.Frame(); } else button.Hold(w[2] == "hold");
 				break;
 			case "send":
-				if (!Engine.SendMessageTo(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null))
+				if (!Engine.SendMessageTo(w[1], w[2], w.Length > 3 ? new object[] { string.Join(" ", w.Skip(3)) } : new object[0]))
 					output.WriteLine("no object named " + w[1]);
 				break;
+			case "store": PlayerPrefs.SetString(w[1], w.Length > 2 ? w[2] : string.Empty); break;
+			case "photon": Photon(w[1], w[2]); break;
 			case "set": Set(w); break;
 			case "screen": output.Write(Screen()); break;
 			case "prefs":
@@ -63,6 +65,20 @@ public static class Host
 				break;
 			default: output.WriteLine("unknown command: " + w[0]); break;
 		}
+	}
+
+	static readonly System.Collections.Generic.Dictionary<string, PhotonPlayer> players = new System.Collections.Generic.Dictionary<string, PhotonPlayer>();
+
+	/// <summary>Plays Photon's part for another player: "join" spawns their car as a remote one, "leave" removes them.</summary>
+	static void Photon(string what, string name)
+	{
+		if (!players.ContainsKey(name)) players[name] = new PhotonPlayer { name = name };
+		var player = players[name];
+		if (what == "leave") { Engine.SendMessageTo("GameSetup", "RemovePlayer", player); return; }
+		var spawn = GameObject.FindGameObjectsWithTag("Spawnpoint")[0].transform;
+		Engine.SendMessageTo("GameSetup", "AddPlayer", player, name);
+		Engine.SendMessageTo("GameSetup", "SpawnOnNetwork", spawn.position + new Vector3(0, 0, -8), spawn.rotation, Garage.currentCarNr, name, false, player);
+		GameSetup.SP.GetPlayer(player).transform.SendMessage("setName", name);
 	}
 
 	static void Set(string[] w)
@@ -100,6 +116,9 @@ public static class Host
 		foreach (var t in All<GUITexture>())
 			s.AppendLine("guitexture " + t.name + ": <" + (t.texture ? t.texture.name : "none") + "> alpha " + N(t.color.a));
 		foreach (var c in All<Camera>()) s.AppendLine("camera " + c.name + ": fov " + N(c.fieldOfView) + ", angles " + V(c.transform.localEulerAngles));
+		foreach (var t in All<Terrain>())
+			s.AppendLine("terrain " + t.name + ": pixel error " + N(t.heightmapPixelError) + ", trees " + N(t.treeDistance) + ", billboards " + N(t.treeBillboardDistance) + ", details " + N(t.detailObjectDistance));
+		foreach (var g in All<GlowEffect>()) s.AppendLine("glow " + (g.enabled ? "on" : "off"));
 		foreach (var m in All<Speedmeter>()) s.AppendLine("needle " + m.name + ": " + N(m.transform.eulerAngles.z) + " degrees");
 		foreach (var r in All<Renderer>()) if (r.GetComponent<BillBoard>() || r.GetComponent<Clouds>() || r.name == "SpeedBoostEffect" || r.transform.parent && r.transform.parent.GetComponent<ScoreColliderScript>())
 			s.AppendLine("look " + (r.transform.parent ? r.transform.parent.name + "/" : "") + r.name + ": " + string.Join(", ", r.sharedMaterials.Select(m => m.name

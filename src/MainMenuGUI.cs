@@ -118,11 +118,7 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		if (Application.platform != RuntimePlatform.OSXWebPlayer && Application.platform != RuntimePlatform.WindowsWebPlayer)
 		{
-			// On iPhone and Android this method opens nothing.
-			if (Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.Android)
-			{
-				Application.OpenURL(url);
-			}
+			Application.OpenURL(url);
 		}
 		else
 		{

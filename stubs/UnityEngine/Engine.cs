@@ -381,6 +381,12 @@ namespace UnityEngine
 			object[] used = args;
 			if (m == null && args.Length > 0) { m = FindMethod(b.GetType(), name, 0); used = new object[0]; }
 			if (m == null) return false;
+			// Text from the host, as a page sends it, becomes the type the method takes.
+			var types = m.GetParameters();
+			for (int i = 0; i < used.Length; i++)
+				if (used[i] is string && types[i].ParameterType != typeof(string) && types[i].ParameterType != typeof(object))
+					used[i] = types[i].ParameterType.IsEnum ? Enum.Parse(types[i].ParameterType, (string)used[i])
+						: Convert.ChangeType(used[i], types[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
 			try
 			{
 				object result = m.Invoke(m.IsStatic ? null : b, used);
@@ -405,11 +411,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>Sends a message to the named object, as the hosting page or a plug-in would.</summary>
-		public static bool SendMessageTo(string objectName, string method, string argument)
+		public static bool SendMessageTo(string objectName, string method, params object[] args)
 		{
 			var go = LiveObjects().FirstOrDefault(g => g.name == objectName);
 			if (go == null) return false;
-			Send(go, method, argument == null ? new object[0] : new object[] { argument }, true);
+			Send(go, method, args, true);
 			return true;
 		}
 
@@ -428,17 +434,35 @@ namespace UnityEngine
 			foreach (var c in coroutines.Where(c => c.owner == (object)owner)) c.done = true;
 		}
 
+		/// <summary>
+		/// Runs a coroutine to its next wait. Like Unity, yielding a coroutine that has already ended
+		/// goes on at once, and one that ends resumes those that waited for it.
+		/// </summary>
 		static void Step(Coroutine c)
 		{
-			try
+			object y;
+			do
 			{
-				if (!c.routine.MoveNext()) { c.done = true; return; }
-			}
-			catch (Exception e) { c.done = true; Exception(e); return; }
-			object y = c.routine.Current;
+				try
+				{
+					if (!c.routine.MoveNext()) { End(c); return; }
+				}
+				catch (Exception e) { End(c); Exception(e); return; }
+				y = c.routine.Current;
+			} while (y is Coroutine && ((Coroutine)y).done);
 			c.waitFor = y as Coroutine;
 			c.resumeTime = y is WaitForSeconds ? time + ((WaitForSeconds)y).seconds : 0f;
 			c.resumeFrame = frameCount + 1;
+		}
+
+		static void End(Coroutine c)
+		{
+			c.done = true;
+			foreach (var waiting in coroutines.Where(w => w.waitFor == c && !w.done).ToList())
+			{
+				waiting.waitFor = null;
+				if (!waiting.owner.destroyed) Step(waiting);
+			}
 		}
 
 		static void RunCoroutines()
@@ -448,8 +472,7 @@ namespace UnityEngine
 				if (c.done) continue;
 				if (c.owner.destroyed) { c.done = true; continue; }
 				if (!c.owner.gameObject.activeInHierarchy) continue;
-				if (frameCount < c.resumeFrame || time < c.resumeTime) continue;
-				if (c.waitFor != null && !c.waitFor.done) continue;
+				if (c.waitFor != null || frameCount < c.resumeFrame || time < c.resumeTime) continue;
 				Step(c);
 			}
 			coroutines.RemoveAll(c => c.done);
