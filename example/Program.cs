@@ -115,7 +115,7 @@ public static class Host
 		foreach (var t in All<TextMesh>()) s.AppendLine("mesh " + t.transform.root.name + "/" + t.name + ": \"" + t.text + "\"");
 		foreach (var t in All<GUITexture>())
 			s.AppendLine("guitexture " + t.name + ": <" + (t.texture ? t.texture.name : "none") + "> alpha " + N(t.color.a));
-		foreach (var c in All<Camera>()) s.AppendLine("camera " + c.name + ": fov " + N(c.fieldOfView) + ", angles " + V(c.transform.localEulerAngles));
+		foreach (var c in All<Camera>()) s.AppendLine("camera " + c.name + ": fov " + N(c.fieldOfView) + ", at " + V(c.transform.position) + ", angles " + V(c.transform.localEulerAngles));
 		foreach (var t in All<Terrain>())
 			s.AppendLine("terrain " + t.name + ": pixel error " + N(t.heightmapPixelError) + ", trees " + N(t.treeDistance) + ", billboards " + N(t.treeBillboardDistance) + ", details " + N(t.detailObjectDistance));
 		foreach (var g in All<GlowEffect>()) s.AppendLine("glow " + (g.enabled ? "on" : "off"));

@@ -95,13 +95,13 @@ public static class Scenes
 		var wheels = new[] { WheelType.FrontLeft, WheelType.FrontRight, WheelType.BackLeft, WheelType.BackRight };
 		foreach (var type in wheels)
 		{
-			var at = new Vector3(type == WheelType.FrontLeft || type == WheelType.BackLeft ? -0.8f : 0.8f, 0.35f,
+			var at = new Vector3(type == WheelType.FrontLeft || type == WheelType.BackLeft ? -0.8f : 0.8f, 0.55f,
 				type == WheelType.FrontLeft || type == WheelType.FrontRight ? 1.3f : -1.3f);
 			var graphic = Obj("Graphic" + type, root.transform, at);
 			Look(graphic, Mat("tyre"));
 			var wheelObject = Obj("Wheel" + type, root.transform, at);
 			Sound(wheelObject, Clip("skid"));
-			With<Wheel>(wheelObject, w => { w.wheelType = type; w.wheelGraphicTransform = graphic.transform; w.wheelRadius = 0.35f; w.suspensionRange = 0.3f; });
+			With<Wheel>(wheelObject, w => { w.wheelType = type; w.wheelGraphicTransform = graphic.transform; w.wheelRadius = 0.35f; w.suspensionRange = 0.45f; });
 		}
 		With<Car>(root, c =>
 		{

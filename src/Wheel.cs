@@ -269,7 +269,9 @@ public class Wheel : MonoBehaviour {
 				}
 				
 			}
-					
+
+			// A wheel on the ground is not flying; Car reads this on the front-left wheel.
+			flying = false;
 				
 			// Too high?
 			if(slipParticlePrefab != null && sideSlip >= 2.5f && QualitySettings.currentLevel >= QualityLevel.Good) {

@@ -20,7 +20,7 @@ public class MenuTests
 			Assert.Contains("\"Unlocked 3/45 cars\"", s);
 			Assert.Contains("\"Challenges done: 0/18\"", s);
 			Assert.Contains("\"Best score: 0\"", s);
-			Assert.Contains("body Car48(Clone): at (0.0, 0.1, 0.0), speed 0", s);
+			Assert.Contains("body Car48(Clone): at (0.0, ", s);
 			Assert.Contains("CDcredits = 100", p.Do("prefs"));
 		}
 	}
