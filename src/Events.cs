@@ -353,13 +353,12 @@ public class Events : MonoBehaviour
 			}
 		}
 		
-		scoreboard.AddScore(1000);
-		
 		bool didWin = false;
 		string winMsg = Language.Get("EVENT_COINS_FAILED");
 		string winnerName = gameSetup.GetPlayer(theWinner).name;
 		if(totalAmount >= thisEventParameter)
 		{
+			scoreboard.AddScore(1000);
 			winMsg = Language.Get("EVENT_PICKUP_FINISHED").Replace("${PLAYER}", 
 								winnerName).Replace("${COINS}", ""+maxCounter)
 								.Replace("${TOTAL}", ""+totalCoins);

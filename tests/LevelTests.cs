@@ -161,3 +161,85 @@ public class LevelTests
 		}
 	}
 }
+
+public class EventTests
+{
+	static string Texts(string screen)
+	{
+		return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("text ")));
+	}
+
+	[Fact]
+	public void L7_ARandomEventStartsAfterFifteenSecondsAndAWinPaysOut()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.RandomEvents))
+		{
+			Assert.DoesNotContain("EventText", p.Do("run 740", "screen"));
+			string s = Texts(p.Do("run 30", "screen"));
+			Assert.Contains("text Text: \"Coin event! Collect 15 coins\"", s);
+			Assert.Contains("Event: RGBA(1.000, 0.922, 0.016, 1.000)Collect 15 coins", s);
+			Assert.Matches("EventTime: \"[34]:[05]\\d\"", s);
+			p.Do("axis Vertical 1", "run 150", "axis Vertical 0");
+			s = Texts(p.Screen);
+			Assert.Matches("Text: \"You collected 1\\d of 40 coins!\"", s);
+			Assert.Contains("Text: \"You won 25 crashdrive credits!\"", s);
+			Assert.Contains("Score: 1000\"", s);
+			Assert.Contains("CDcredits = 125", p.Do("prefs"));
+			Assert.DoesNotContain("StopAllEvents", p.Do("run 400"));
+			Assert.Contains("StopAllEvents", p.Do("run 120"));
+		}
+	}
+
+	[Fact]
+	public void L7_AnEventThatTimesOutFailsWithoutPointsAndTheNextFollows()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.RandomEvents))
+		{
+			p.Do("run 770");
+			Assert.Contains("\"Coin event! Collect 15 coins\"", p.Screen);
+			Engine.FrameStep = 0.2f;
+			string s = p.Do("run 1200", "screen");
+			Engine.FrameStep = 0.02f;
+			Assert.Contains("\"Not enough coins collected. Event failed.\"", s);
+			Assert.Contains("Score: 0\"", s);
+			Assert.Contains("CDcredits = 100", p.Do("prefs"));
+			Assert.Contains("StopAllEvents", p.Do("run 520"));
+		}
+	}
+
+	[Fact]
+	public void L8_AWonChallengeIsStoredAndTheGameReturnsToTheChallengeList()
+	{
+		using (var p = new Play().ToMenu())
+		{
+			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 500", "run 5", Play.StartPlaying, "run 100");
+			Assert.Contains("\"Score event! Gain 1000 points\"", p.Screen);
+			string s = p.Do("axis Vertical 1", "run 330", "axis Vertical 0", "screen");
+			Assert.Contains("\"You completed the challenge!\"", s);
+			Assert.Contains("time scale 0", s);
+			Assert.Contains("Desert (scene 2)", p.Do("run 150", "screen"));
+			s = p.Do("run 60", "screen");
+			Assert.Contains("MainMenu (scene 1)", s);
+			Assert.Matches("button \"1000\".*\\n.*<completed>", s);
+			Assert.Contains("challenge_2_7 = 1", p.Do("prefs"));
+		}
+	}
+
+	[Fact]
+	public void L8_AFailedChallengeIsNotStored()
+	{
+		using (var p = new Play().ToMenu())
+		{
+			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 500", "run 5", Play.StartPlaying, "run 60");
+			Engine.FrameStep = 0.2f;
+			p.Do("run 880");
+			Engine.FrameStep = 0.02f;
+			string s = string.Empty;
+			for (int i = 0; i < 30; i++) s += p.Do("run 20", "screen");
+			Assert.Contains("\"Only 0 of 1000 points gained. Event failed.\"", s);
+			Assert.Contains("\"You failed the challenge!\"", s);
+			Assert.Contains("gui window \"Select a game mode", p.Screen);
+			Assert.DoesNotContain("challenge_2_7", p.Do("prefs"));
+		}
+	}
+}

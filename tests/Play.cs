@@ -17,7 +17,7 @@ public sealed class Play : IDisposable
 	readonly StringWriter output = new StringWriter();
 
 	/// <param name="stored">Sets PlayerPrefs before the game starts, as an earlier run would have.</param>
-	public Play(Action stored = null)
+	public Play(Action stored = null, int seed = 3)
 	{
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		UnityEngine.Screen.width = 1280; UnityEngine.Screen.height = 840;
@@ -25,7 +25,7 @@ public sealed class Play : IDisposable
 		QualitySettings.currentLevel = QualityLevel.Good;
 		AudioListener.volume = 1;
 		Host.ShaderSupported = true;
-		UnityEngine.Random.InitState(3);
+		UnityEngine.Random.InitState(seed);
 		Scoreboard.gapCount = Scoreboard.loopingCount = 0;
 		Scoreboard.bestAirTime = Scoreboard.bestJump = Scoreboard.bestAngles = 0;
 		Chat.usingChat = false;
