@@ -78,6 +78,7 @@ public class GameMenu : MonoBehaviour
 	
 	void OnEnable()
 	{
+		Time.timeScale = 0;
 		lastAudioVol = AudioListener.volume;
 		AudioListener.volume = 0;
 		
@@ -246,7 +247,7 @@ public class GameMenu : MonoBehaviour
 		SGUI.Label(new Rect(275, 94, 45, 60), "Off", skin.label);
 		if(GUI.changed)
 		{
-			PlayerPrefs.SetFloat("volume", AudioListener.volume);
+			PlayerPrefs.SetFloat("volume", lastAudioVol);
 		}
 		
 		SGUI.Label(new Rect(127, 135, 410, 30), "Steering controls:", skin.label);

@@ -243,3 +243,134 @@ public class EventTests
 		}
 	}
 }
+
+public class GameMenuTests
+{
+	[Fact]
+	public void L9_TheInGameMenuPausesAndOffersHelpOptionsRestartAndExit()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			p.Do("run 50", Play.MenuZone);
+			string s = p.Screen;
+			Assert.Contains("time scale 0", s);
+			Assert.Equal(0f, AudioListener.volume);
+			foreach (var b in new[] { "Help", "Options", "Exit to menu", "Restart", "Close menu" }) Assert.Contains("gui button \"" + b + "\"", s);
+			p.Do("click 640 130", "run 1");
+			Assert.Contains("gui texture <freeroahelp>", p.Screen);
+			p.Do(Play.StartPlaying, "run 1");
+			Assert.Contains("time scale 1", p.Screen);
+			Assert.Equal(1f, AudioListener.volume);
+			p.Do(Play.MenuZone, "click 640 230", "run 1", "click 750 400", "run 1", "click 450 600", "run 1");
+			Assert.True(GameMenuEz.SP.tiltControls.activeSelf);
+			Assert.False(GameMenuEz.SP.slideControls.activeSelf);
+			string prefs = p.Do("prefs");
+			Assert.Contains("volume = 0", prefs);
+			Assert.Contains("useSlide = 0", prefs);
+			p.Do("click 600 200", "run 1");
+			Assert.Contains("time scale 1", p.Screen);
+			Assert.Equal(0f, AudioListener.volume);
+			p.Do(Play.MenuZone, "click 640 500", "run 3");
+			s = p.Screen;
+			Assert.Matches("Desert \\(scene 2\\).*time scale 0", s);
+			Assert.Contains("gui texture <freeroahelp>", s);
+			p.Do(Play.StartPlaying, "run 150", Play.MenuZone, "click 640 400", "run 2");
+			Assert.Contains("MainMenu (scene 1)", p.Screen);
+			Assert.Contains("totalPlayTime = 3", p.Do("prefs"));
+		}
+	}
+}
+
+public class SceneryTests
+{
+	[Fact]
+	public void L11_ZeroTogglesTheFiguresAndWithoutAutoOptimizeTheQualityFollowsTheFps()
+	{
+		using (var p = new Play(() => PlayerPrefs.SetInt("autoOptimize", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			p.Do("press 0", "run 30");
+			Assert.Contains("guitext FPSCounter: \"Press 0 to hide\nLowest:50 Highest:50\nLast:50 Avg:", p.Screen);
+			p.Do("press 0");
+			Assert.DoesNotContain("guitext FPSCounter", p.Screen);
+			string log = p.Do("run 250");
+			Assert.Contains("Quality Adjuster: higher settings, now:Beautiful/6", log);
+			Assert.Equal(QualityLevel.Beautiful, QualitySettings.currentLevel);
+		}
+	}
+
+	[Fact]
+	public void L12_ASlowCardLowersDetailAndQualityAndTurnsOffTheGlowOnEachLoad()
+	{
+		using (var p = new Play().ToMenu())
+		{
+			p.Do("set gpu Intel | Mobile Intel GMA 950");
+			p.ToLevel(Play.Desert, Play.FreeRoam);
+			string s = p.Screen;
+			Assert.Contains("quality Fast", s);
+			Assert.Contains("terrain Terrain: pixel error 25, trees 1250, billboards 18, details 0", s);
+			Assert.Contains("glow off", s);
+		}
+		using (var p = new Play().ToMenu())
+		{
+			p.Do("set gpu Intel | Intel 82945G", "set shader off");
+			p.ToLevel(Play.Desert, Play.FreeRoam);
+			Assert.Contains("glow off", p.Screen);
+		}
+		using (var p = new Play().ToMenu())
+		{
+			p.Do("set gpu NVIDIA | NVIDIA GeForce GTX 960");
+			p.ToLevel(Play.Desert, Play.FreeRoam);
+			Assert.Contains("terrain Terrain: pixel error 5, trees 5000", p.Screen);
+			Assert.Contains("glow on", p.Screen);
+		}
+	}
+
+	[Fact]
+	public void L13_CloudsScrollNameTagsFaceTheCameraAndGuiScalingFollowsTheScreen()
+	{
+		using (var p = new Play().ToMenu())
+		{
+			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", Play.FreeRoam, "set screen 800 480", "run 5", "click 400 430", "run 1");
+			Assert.Contains("time scale 1", p.Screen);
+			Assert.Contains("text Score: \"Score: 0\" size 18", p.Screen);
+			Assert.Equal(80f, GameMenuEz.SP.boostButton.width);
+			p.Do("run 50");
+			var clouds = (Clouds)UnityEngine.Object.FindObjectOfType(typeof(Clouds));
+			Assert.Equal(Time.time * clouds.scrollSpeed, clouds.renderer.material.mainTextureOffset.y, 1);
+			Assert.True(clouds.renderer.material.mainTextureOffset.x > 0.3f);
+			p.Do("photon join Bob", "run 3");
+			Transform tag = GameSetup.SP.GetPlayerList().Cast<PlayerInfo>().Single(i => i.name == "Bob").transform.Find("playerName/rotatedName");
+			Vector3 toCamera = (Camera.main.transform.position - tag.position).normalized;
+			Assert.True(Vector3.Dot(tag.forward, toCamera) > 0.99f);
+		}
+	}
+
+	[Fact]
+	public void L14_NetworkCallbacksWorkOffline()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			p.Do("photon join Bob", "run 2");
+			PlayerInfo bob = GameSetup.SP.GetPlayerList().Cast<PlayerInfo>().Single(i => i.name == "Bob");
+			Assert.Matches("^Car48\\(Clone\\)Remote[1-9]$", bob.transform.name);
+			Assert.True(((MonoBehaviour)bob.transform.GetComponent("NetworkRigidbody")).enabled);
+			Assert.False(bob.transform.GetComponent<Car>().playerCar);
+			Assert.Contains("mesh " + bob.transform.name + "/rotatedName: \"Bob\"", p.Screen);
+			Assert.Null(p.Car.transform.Find("playerName"));
+			Assert.False(((MonoBehaviour)p.Car.GetComponent("NetworkRigidbody")).enabled);
+			p.Do("photon leave Bob", "run 1");
+			Assert.False(bob.transform);
+			Assert.Single(GameSetup.SP.GetPlayerList());
+
+			p.Do("photon join Ann", "send GameSetup OnDisconnectedFromServer LostConnection", "run 60");
+			Assert.Contains("[MasterServer] UnregisterHost", p.Do("run 1") + p.Do("photon join Cy", "send GameSetup OnDisconnectedFromServer LostConnection", "run 60"));
+			Assert.Single(GameSetup.SP.GetPlayerList());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Car)));
+
+			string log = p.Do("send GameSetup OnJoinedRoom", "send GameSetup OnCreatedRoom", "run 2");
+			Assert.DoesNotContain("OnJoined", log);
+			Assert.Contains("addplayer", log);
+			Assert.Equal(p.Car.transform, GameSetup.SP.localPlayerInfo.transform);
+		}
+	}
+}
