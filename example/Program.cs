@@ -37,7 +37,6 @@ public static class Host
 		switch (w[0])
 		{
 			case "run": Engine.RunFrames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
-			case "seconds": Engine.RunFrames((int)Math.Round(F(w[1]) / Engine.FrameStep)); break;
 			case "click": Input.Click(F(w[1]), F(w[2])); Engine.Frame(); break;
 			case "press": Input.Press(rest); Engine.Frame(); break;
 			case "hold": Input.Hold(rest); break;
@@ -92,7 +91,6 @@ public static class Host
 			SystemInfo.graphicsDeviceVendor = vendorAndName[0].Trim();
 			SystemInfo.graphicsDeviceName = vendorAndName[1].Trim();
 		}
-		else if (w[1] == "quality") QualitySettings.currentLevel = (QualityLevel)Enum.Parse(typeof(QualityLevel), w[2]);
 	}
 
 	static string V(Vector3 v) { return v.ToString(); }
