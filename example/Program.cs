@@ -118,9 +118,10 @@ public static class Host
 			s.AppendLine("terrain " + t.name + ": pixel error " + N(t.heightmapPixelError) + ", trees " + N(t.treeDistance) + ", billboards " + N(t.treeBillboardDistance) + ", details " + N(t.detailObjectDistance));
 		foreach (var g in All<GlowEffect>()) s.AppendLine("glow " + (g.enabled ? "on" : "off"));
 		foreach (var m in All<Speedmeter>()) s.AppendLine("needle " + m.name + ": " + N(m.transform.eulerAngles.z) + " degrees");
-		foreach (var r in All<Renderer>()) if (r.GetComponent<BillBoard>() || r.GetComponent<Clouds>() || r.name == "SpeedBoostEffect" || r.transform.parent && r.transform.parent.GetComponent<ScoreColliderScript>())
-			s.AppendLine("look " + (r.transform.parent ? r.transform.parent.name + "/" : "") + r.name + ": " + string.Join(", ", r.sharedMaterials.Select(m => m.name
-				+ (m.mainTexture ? " <" + m.mainTexture.name + ">" : "") + " alpha " + N(m.color.a) + " offset " + m.mainTextureOffset)));
+		foreach (var r in All<Renderer>()) if (r.GetComponent<BillBoard>() || r.GetComponent<Clouds>() || r.name == "SpeedBoostEffect" || r.name == "Body" || r.transform.parent && r.transform.parent.GetComponent<ScoreColliderScript>())
+			s.AppendLine("look " + (r.transform.parent ? r.transform.parent.name + "/" : "") + r.name + ": "
+				+ string.Join(", ", r.sharedMaterials.Select(m => m.name + (m.mainTexture ? " <" + m.mainTexture.name + ">" : "")
+				+ " tint " + N(m.color.r) + " alpha " + N(m.color.a) + " offset " + m.mainTextureOffset)));
 		foreach (var car in All<Car>())
 			s.AppendLine("car " + car.name + (car.playerCar ? " (you)" : "") + ": engine pitch " + N(car.audio.pitch) + ", boost " + N(car.speedBoost)
 				+ (GameMenuEz.SP ? ", boost bar " + N(GameMenuEz.SP.boostBar.Value) : "") + ", flames " + (car.boostParticleEmitter.emit ? "on" : "off"));

@@ -7,7 +7,7 @@ public class BillBoard : MonoBehaviour {
 	void Awake(){
 	}
 	void Start () {
-		
+		ChangeImage();
 	}
 	
 	/// <summary>

@@ -208,6 +208,7 @@ public class Car : MonoBehaviour {
 			// Setting up camera
 			smoothCameraScript = Camera.main.transform.GetComponent<SmoothFollow>();
 			smoothCameraScript.SetCameraModes(cameraModes);
+			((Speedmeter)FindObjectOfType(typeof(Speedmeter))).SetCar(this);
 		}
 		playerCar = value;
 	}

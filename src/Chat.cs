@@ -45,6 +45,17 @@ public class Chat : MonoBehaviour {
 		}
 	}
 
+	void OnGUI(){
+		if(!showChat) return;
+		GUI.skin = skin;
+		SGUI.Window(1, new Rect(Screen.width/2 - 210, 10, 420, 160), GlobalChatWindow, string.Empty, skin.window);
+		// Enter focuses the input field, though not in the moment the field was just left.
+		if(!usingChat && lastUnfocus < Time.time && Event.current.type == EventType.KeyDown && Event.current.character == '\n'){
+			usingChat = true;
+			GUI.FocusControl("Chat input field");
+		}
+	}
+
 	public void CloseChatWindow(){
 		showChat = false;
 		inputField = string.Empty;

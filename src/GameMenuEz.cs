@@ -100,6 +100,10 @@ public class GameMenuEz : MonoBehaviour {
 			boostPressed=false;
 			gasPressed=false;
 			brakePressed=false;
+			// The boost effect stays while UseSpeed is called and fades out in half a second after.
+			speedAlpha = Mathf.Max(0, speedAlpha - Time.deltaTime * 2);
+			speedMat.color = new Color(1, 1, 1, speedAlpha);
+			speedBoost.SetActive(speedAlpha > 0);
 			if (Input.GetMouseButtonDown(0)){
 				// Screens up to 999 pixels wide use a larger tap zone: left 25 percent, menu above
 				// 86.5 percent height, reset between 75 and 86.5 percent.
@@ -130,7 +134,7 @@ public class GameMenuEz : MonoBehaviour {
 			}
 		}
 		public void UseSpeed(){
-			
+			speedAlpha = 1;
 		}
 
 		public Material speedMat;

@@ -612,7 +612,11 @@ public class Garage : MonoBehaviour
 	
 	public void SetMaterialsColor(float value)
 	{
-
+		// Before Update has placed the first car there is nothing to tint.
+		if(currentCar == null) return;
+		foreach(Renderer carRenderer in currentCar.GetComponentsInChildren<Renderer>())
+			foreach(Material mat in carRenderer.materials)
+				mat.color = new Color(value, value, value);
 	}
 	
 	

@@ -39,6 +39,8 @@ public class LevelTests
 			Assert.True(car.transform.position.z > 20f);
 			Assert.True(car.audio.pitch > 0.6f);
 			Assert.True(Camera.main.fieldOfView > 62f);
+			string needle = System.Text.RegularExpressions.Regex.Match(p.Screen, "needle SpeedometerNeedle: ([0-9.]+) degrees").Groups[1].Value;
+			Assert.Equal(car.rigidbody.velocity.magnitude / 50 * 210, float.Parse(needle, System.Globalization.CultureInfo.InvariantCulture), 1);
 			p.Do("axis Horizontal -1", "run 50");
 			Assert.InRange(car.transform.eulerAngles.y, 200f, 350f);
 			p.Do("press c", "press c");
@@ -60,11 +62,13 @@ public class LevelTests
 			p.Do("touch 1100 450", "run 25");
 			Assert.True(car.speedBoost < full - 0.4f);
 			Assert.Contains("flames on", p.Screen);
+			Assert.Contains("look Main Camera/SpeedBoostEffect: speedBoost tint 1 alpha 0.96", p.Screen);
 			Assert.Equal(car.speedBoost / car.maxSpeedBoostTime, GameMenuEz.SP.boostBar.Value, 2);
 			float drained = car.speedBoost;
 			p.Do("touch 100 800 1100 600", "run 50");
 			Assert.True(car.speedBoost > drained);
 			Assert.Contains("flames off", p.Screen);
+			Assert.DoesNotContain("SpeedBoostEffect", p.Screen);
 			Assert.InRange(car.transform.eulerAngles.y, 200f, 350f);
 		}
 	}
@@ -334,6 +338,7 @@ public class SceneryTests
 			Assert.Contains("time scale 1", p.Screen);
 			Assert.Contains("text Score: \"Score: 0\" size 18", p.Screen);
 			Assert.Equal(80f, GameMenuEz.SP.boostButton.width);
+			Assert.Matches("look DesertLevel\\(Clone\\)/Billboard: billboardFrame \\(Instance\\) tint 1 alpha 1 offset \\(0\\.0, 0\\.0\\), billboardImage \\(Instance\\) <ad(Cars|Drinks|Tyres)>", p.Screen);
 			p.Do("run 50");
 			var clouds = (Clouds)UnityEngine.Object.FindObjectOfType(typeof(Clouds));
 			Assert.Equal(Time.time * clouds.scrollSpeed, clouds.renderer.material.mainTextureOffset.y, 1);
@@ -371,6 +376,58 @@ public class SceneryTests
 			Assert.DoesNotContain("OnJoined", log);
 			Assert.Contains("addplayer", log);
 			Assert.Equal(p.Car.transform, GameSetup.SP.localPlayerInfo.transform);
+		}
+	}
+}
+
+public class ChatTests
+{
+	static string[] Lines(string screen)
+	{
+		return screen.Split('\n').Where(l => l.StartsWith("gui label") && l.Contains("@430,")).ToArray();
+	}
+
+	[Fact]
+	public void L10_EnterFocusesTheChatAndPostsTheLineWhileKeysLeaveTheCarAlone()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			p.Do("run 100");
+			Assert.Contains("gui window \"\" @430,10 420x160", p.Screen);
+			p.Do("press return", "type hello");
+			Assert.True(Chat.usingChat);
+			Assert.Contains("gui textfield* \"hello\"", p.Screen);
+			float y = p.Car.transform.position.y;
+			p.Do("press r", "press c");
+			Assert.Equal(y, p.Car.transform.position.y, 2);
+			Assert.Null(Camera.main.transform.parent);
+			p.Do("press return", "run 1");
+			Assert.False(Chat.usingChat);
+			string s = p.Screen;
+			Assert.Contains("gui label \"You:\" @430,120 395x15 RGBA(0.902, 0.902, 0.902, 1.000)", s);
+			Assert.Contains("gui label \" hello\" @462,120", s);
+			Assert.Contains("gui textfield \"\"", s);
+			p.Do("press return");
+			Assert.True(Chat.usingChat);
+		}
+	}
+
+	[Fact]
+	public void L10_LongLinesAreCutAndSplitAndOnlySixAreKept()
+	{
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			p.Do("send Chat addGameChatMessage " + new string('a', 100) + new string('b', 50), "run 1");
+			string[] lines = Lines(p.Screen);
+			Assert.Equal(4, lines.Length);
+			Assert.Equal(new string('a', 71), lines[0].Split('"')[1]);
+			Assert.Equal("   " + new string('a', 29) + new string('b', 40), lines[1].Split('"')[1]);
+			for (int i = 1; i <= 4; i++) p.Do("send Chat postRecord line" + i);
+			p.Do("run 1");
+			lines = Lines(p.Screen);
+			Assert.Equal(6, lines.Length);
+			Assert.StartsWith("gui label \"Youline2\" @430,40", lines[0]);
+			Assert.StartsWith("gui label \"Youline4\" @430,120", lines[5]);
 		}
 	}
 }

@@ -77,6 +77,7 @@ public class MenuTests
 			Assert.Contains("\"Wild Rider\"", s);
 			Assert.Contains("gui button \"Buy for 50 credits\"", s);
 			Assert.Contains("body Car5(Clone)", s);
+			Assert.Contains("look Car5(Clone)/Body: paint5 (Instance) tint 0.15 alpha 1", s);
 			p.Do("click 100 300", "run 5", "click 1000 720", "run 2");
 			Assert.Contains("carInt = 1", p.Do("prefs"));
 			p.ToLevel(Play.Desert, Play.FreeRoam);
@@ -97,6 +98,7 @@ public class MenuTests
 			Assert.Contains("unlockedcars = 0#1#5#6#48", prefs);
 			Assert.Contains("carInt = 5", prefs);
 			Assert.Contains("sound MainMenu: bought", p.Screen);
+			Assert.Contains("look Car5(Clone)/Body: paint5 (Instance) tint 1 alpha 1", p.Screen);
 		}
 	}
 

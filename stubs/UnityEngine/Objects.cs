@@ -40,7 +40,8 @@ namespace UnityEngine
 		}
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.LiveObjects().SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
+				.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
 		}
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 	}
