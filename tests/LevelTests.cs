@@ -230,6 +230,36 @@ public class EventTests
 	}
 
 	[Fact]
+	public void ACheckpointChallengeIsWonByPassingEveryCheckpoint()
+	{
+		using (var p = new Play().ToMenu())
+		{
+			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 385", "run 5", Play.StartPlaying, "run 100");
+			Assert.Contains("EventTime: \"3:5", p.Screen);
+			string s = p.Do("axis Vertical 1", "run 220", "screen");
+			Assert.Contains("\"You passed all checkpoints!\"", s);
+			Assert.Contains("\"You completed the challenge!\"", s);
+			Assert.Contains("challenge_2_4 = 1", p.Do("prefs"));
+		}
+	}
+
+	[Fact]
+	public void APurpleGapIsWonByJumpingIt()
+	{
+		using (var p = new Play(null, 9).ToMenu().ToLevel(Play.Desert, Play.RandomEvents))
+		{
+			string s = p.Do("run 770", "screen");
+			Assert.Contains("\"Purple gap! Find and jump the purple gap\"", s);
+			Assert.Equal(2, s.Split('\n').Count(l => l.StartsWith("look GAP/Post: gapPurple")));
+			s = p.Do("axis Vertical 1", "run 330", "screen");
+			Assert.Contains("\"You jumped the purple gap!\"", s);
+			Assert.Contains("Score: 2025\"", s);
+			Assert.DoesNotContain("gapPurple", s);
+			Assert.Contains("CDcredits = 125", p.Do("prefs"));
+		}
+	}
+
+	[Fact]
 	public void L8_AFailedChallengeIsNotStored()
 	{
 		using (var p = new Play().ToMenu())

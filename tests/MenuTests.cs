@@ -142,6 +142,7 @@ public class MenuTests
 			Assert.Matches("button \" 15 \".*\\n.*<completed>", s);
 			Assert.Matches("button \" 25 \".*\\n.*<none>", s);
 			Assert.Matches("button \" 35 \".*\\n.*<lock>\\s.*\\n.*<trophyLocked>", s);
+			Assert.Contains("gui button \" 5 \"", s);
 			p.Do("click 890 270", "run 2");
 			Assert.Contains("MainMenu (scene 1)", p.Screen);
 			p.Do("click 700 770", "run 2", "click 700 770", "run 2");

@@ -29,6 +29,7 @@ public sealed class Play : IDisposable
 		Scoreboard.gapCount = Scoreboard.loopingCount = 0;
 		Scoreboard.bestAirTime = Scoreboard.bestJump = Scoreboard.bestAngles = 0;
 		Chat.usingChat = false;
+		APIFunctions.totalPlayTime = 0;
 		File.Delete(prefsFile);
 		PlayerPrefs.FilePath = prefsFile;
 		if (stored != null) stored();
