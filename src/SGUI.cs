@@ -36,21 +36,28 @@ public static class SGUI {
 		runs = new List<Run>();
 		Color color = Color.white;
 		int line = 0, column = 0, at = 0;
-		foreach(Match code in colourCode.Matches(text + "\\c00000000")){
-			string part = text.Substring(at, System.Math.Min(code.Index, text.Length) - at);
-			string[] lines = part.Split('\n');
-			for(int i = 0; i < lines.Length; i++){
-				if(i > 0){ line++; column = 0; }
-				if(lines[i].Length == 0) continue;
-				runs.Add(new Run { color = color, text = lines[i], line = line, column = column });
-				column += lines[i].Length;
-			}
-			at = System.Math.Min(code.Index + code.Length, text.Length);
+		foreach(Match code in colourCode.Matches(text)){
+			AddRuns(runs, text.Substring(at, code.Index - at), color, ref line, ref column);
+			at = code.Index + code.Length;
 			uint rgba = uint.Parse(code.Groups[1].Value, NumberStyles.HexNumber);
 			color = new Color((rgba >> 24) / 255f, (rgba >> 16 & 0xFF) / 255f, (rgba >> 8 & 0xFF) / 255f, (rgba & 0xFF) / 255f);
 		}
+		AddRuns(runs, text.Substring(at), color, ref line, ref column);
 		if(runCache != null) runCache[text] = runs;
 		return runs;
+	}
+
+	/// <summary>
+	/// One run for each line of the part; a new line starts again at the left.
+	/// </summary>
+	private static void AddRuns(List<Run> runs, string part, Color color, ref int line, ref int column){
+		string[] lines = part.Split('\n');
+		for(int i = 0; i < lines.Length; i++){
+			if(i > 0){ line++; column = 0; }
+			if(lines[i].Length == 0) continue;
+			runs.Add(new Run { color = color, text = lines[i], line = line, column = column });
+			column += lines[i].Length;
+		}
 	}
 
 	public static void Label(Rect position, string text, GUIStyle style){

@@ -15,12 +15,12 @@ namespace UnityEngine
 
 	public class GUISkin : ScriptableObject
 	{
-		public GUIStyle label = "label", button = "button", box = "box", window = "window", textField = "textfield", toggle = "toggle";
+		public GUIStyle label = "label", button = "button", box = "box", window = "window";
 	}
 
 	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
-	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout }
+	public enum EventType { MouseDown, KeyDown, Repaint }
 
 	public class Event
 	{

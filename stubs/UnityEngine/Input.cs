@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum KeyCode { None, Return, C, LeftShift }
 
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+	public enum DeviceOrientation { Unknown, LandscapeLeft, LandscapeRight }
 
 	public struct Touch
 	{

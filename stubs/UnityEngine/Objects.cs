@@ -247,7 +247,6 @@ namespace UnityEngine
 		internal void AttachForClone(Transform newParent) { parentTransform = newParent; newParent.children.Add(this); }
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }

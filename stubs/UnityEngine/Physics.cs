@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse }
 
 	public class Rigidbody : Component
 	{
@@ -17,15 +17,6 @@ namespace UnityEngine
 		Vector3 force, torque;
 
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			if (mode == ForceMode.Force) force += f;
-			else if (mode == ForceMode.Acceleration) force += f * mass;
-			else if (mode == ForceMode.Impulse) velocity += f / mass;
-			else velocity += f;
-		}
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
 
 		public void AddForceAtPosition(Vector3 f, Vector3 position)
 		{
@@ -37,7 +28,7 @@ namespace UnityEngine
 		{
 			Vector3 world = transform.TransformDirection(t);
 			if (mode == ForceMode.Force) torque += world;
-			else angularVelocity += ApplyInverseInertia(world) * (mode == ForceMode.Impulse ? 1f : mass);
+			else angularVelocity += ApplyInverseInertia(world);
 		}
 
 		public Vector3 GetPointVelocity(Vector3 worldPoint)

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android }
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android }
 
 	public static class Application
 	{
@@ -42,7 +42,7 @@ namespace UnityEngine
 		public static void ExternalEval(string script) { Engine.Output("[Application] ExternalEval " + script); }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public enum ScreenOrientation { LandscapeLeft, LandscapeRight, AutoRotation }
 
 	public static class Screen
 	{
@@ -168,7 +168,7 @@ namespace UnityEngine
 	}
 
 	public enum NetworkDisconnection { LostConnection, Disconnected }
-	public enum NetworkConnectionError { NoError, ConnectionFailed }
+	public enum NetworkConnectionError { ConnectionFailed }
 
 	/// <summary>The master server list: this single player build registers with none.</summary>
 	public static class MasterServer
