@@ -346,7 +346,7 @@ public class SceneryTests
 		}
 		using (var p = new Play().ToMenu())
 		{
-			p.Do("set gpu Intel | Intel 82945G", "set shader off");
+			p.Do("set shader off");
 			p.ToLevel(Play.Desert, Play.FreeRoam);
 			Assert.Contains("glow off", p.Screen);
 		}

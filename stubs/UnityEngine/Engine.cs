@@ -253,18 +253,14 @@ namespace UnityEngine
 
 		static void Remap(Component source, Component copy, Dictionary<Object, Object> map)
 		{
-			// Scripts get their serialized fields (public or [SerializeField]); engine components were
-			// cloned whole and only need their references pointed into the copy.
-			for (Type t = source.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+			// Scripts get their public fields (what Unity serializes) and their enabled flag; engine
+			// components were cloned whole and only need their references pointed into the copy.
+			for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
 			{
+				if (t == typeof(MonoBehaviour) || t == typeof(Transform)) continue;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.DeclaringType == typeof(Object) || f.Name == "owner") continue;
-					if (f.IsNotSerialized) continue;
-					bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-					if (source is MonoBehaviour && !serialized && !(f.DeclaringType == typeof(Behaviour))) continue;
-					if (f.DeclaringType == typeof(MonoBehaviour)) continue;
-					if (f.DeclaringType == typeof(Transform)) continue;
+					if (f.IsNotSerialized || source is MonoBehaviour && !f.IsPublic && t != typeof(Behaviour)) continue;
 					f.SetValue(copy, CopyValue(f.GetValue(source), map));
 				}
 			}
@@ -494,7 +490,4 @@ namespace UnityEngine
 			invokes.RemoveAll(i => i.owner.destroyed);
 		}
 	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
 }
