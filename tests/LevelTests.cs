@@ -162,6 +162,13 @@ public class LevelTests
 			Assert.Contains("text Score: \"Score: 1025\"", s);
 			Assert.Equal(2, s.Split('\n').Count(l => l.StartsWith("look GAP/Post: gapGreen")));
 			Assert.Equal(1, Scoreboard.gapCount);
+			var gap = UnityEngine.Object.FindObjectsOfType(typeof(ScoreColliderScript)).Cast<ScoreColliderScript>().First(g => g.message == "Ramp gap!");
+			gap.OnTriggerEnter(p.Car.collider);
+			Assert.Equal(1025, Scoreboard.score);
+			p.Do("axis Vertical 0", "run 160");
+			gap.OnTriggerEnter(p.Car.collider);
+			Assert.Equal(1050, Scoreboard.score);
+			Assert.Equal(1, Scoreboard.gapCount);
 		}
 	}
 }
