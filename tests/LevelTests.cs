@@ -223,7 +223,7 @@ public class EventTests
 	{
 		using (var p = new Play().ToMenu())
 		{
-			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 500", "run 5", Play.StartPlaying, "run 100");
+			p.ToLevel(Play.Desert, Play.Score1000).Do("run 99");
 			Assert.Contains("\"Score event! Gain 1000 points\"", p.Screen);
 			string s = p.Do("axis Vertical 1", "run 330", "axis Vertical 0", "screen");
 			Assert.Contains("\"You completed the challenge!\"", s);
@@ -241,7 +241,7 @@ public class EventTests
 	{
 		using (var p = new Play().ToMenu())
 		{
-			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 385", "run 5", Play.StartPlaying, "run 100");
+			p.ToLevel(Play.Desert, Play.Checkpoints4).Do("run 99");
 			Assert.Contains("EventTime: \"3:5", p.Screen);
 			string s = p.Do("axis Vertical 1", "run 220", "screen");
 			Assert.Contains("\"You passed all checkpoints!\"", s);
@@ -271,7 +271,7 @@ public class EventTests
 	{
 		using (var p = new Play().ToMenu())
 		{
-			p.Do(Play.PlayNow, "run 2", Play.Desert, "run 20", "click 510 500", "run 5", Play.StartPlaying, "run 60");
+			p.ToLevel(Play.Desert, Play.Score1000).Do("run 59");
 			Engine.FrameStep = 0.2f;
 			p.Do("run 880");
 			Engine.FrameStep = 0.02f;

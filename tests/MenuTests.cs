@@ -143,11 +143,11 @@ public class MenuTests
 			Assert.Matches("button \" 25 \".*\\n.*<none>", s);
 			Assert.Matches("button \" 35 \".*\\n.*<lock>\\s.*\\n.*<trophyLocked>", s);
 			Assert.Contains("gui button \" 5 \"", s);
-			p.Do("click 890 270", "run 2");
+			p.Do(Play.Coins35, "run 2");
 			Assert.Contains("MainMenu (scene 1)", p.Screen);
 			p.Do("click 700 770", "run 2", "click 700 770", "run 2");
 			Assert.Contains("\"Best score: 777\"", p.Screen);
-			p.Do(Play.PlayNow, "run 2", Play.Green, "run 20", "click 510 270", "run 3");
+			p.Do(Play.PlayNow, "run 2", Play.Green, "run 20", Play.Coins15, "run 3");
 			s = p.Screen;
 			Assert.Contains("Green (scene 3)", s);
 			Assert.Contains("gui texture <coinshelp>", s);

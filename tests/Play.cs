@@ -11,7 +11,8 @@ public sealed class Play : IDisposable
 {
 	public const string Continue = "click 300 600", ChangeCar = "click 1150 700", PlayNow = "click 300 300", Options = "click 200 690",
 		MoreGames = "click 200 800", Green = "click 300 400", Desert = "click 1000 400", FreeRoam = "click 600 620",
-		RandomEvents = "click 950 620", StartPlaying = "click 640 760", MenuZone = "click 50 40", ResetZone = "click 50 120";
+		RandomEvents = "click 950 620", StartPlaying = "click 640 760", MenuZone = "click 50 40", ResetZone = "click 50 120",
+		Coins15 = "click 510 270", Coins35 = "click 890 270", Checkpoints4 = "click 510 385", Score1000 = "click 510 500";
 
 	readonly string prefsFile = Path.GetTempFileName();
 	readonly StringWriter output = new StringWriter();
