@@ -205,7 +205,7 @@ public static class Scenes
 		var camera = Camera(new Vector3(0, 2, -7));
 		camera.transform.localEulerAngles = new Vector3(18, -4, 0);
 		With<APIFunctions>(Obj("APIFunctions", null, Vector3.zero), a => { });
-		Obj("MINEVELChartboost", null, Vector3.zero).AddComponent<MINEVELChartboost>();
+		Obj("Chartboost", null, Vector3.zero).AddComponent<MINEVELChartboost>();
 		Obj("SpilAPI", null, Vector3.zero).AddComponent<SpilAPI>();
 		var stand = Obj("CarStand", null, Vector3.zero);
 		Box(Obj("Stand", null, new Vector3(0, -0.5f, 0)), new Vector3(6, 1, 6));

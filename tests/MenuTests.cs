@@ -203,7 +203,7 @@ public class MenuTests
 			Assert.False(MINEVELChartboost.SP.PollChartBoost());
 			p.Do("store lastChartBoost " + (now - 301));
 			Assert.True(MINEVELChartboost.SP.PollChartBoost());
-			p.Do("send MINEVELChartboost didCloseInterstitialEvent Default");
+			p.Do("send Chartboost didCloseInterstitialEvent Default");
 			Assert.False(MINEVELChartboost.SP.PollChartBoost());
 		}
 	}
