@@ -48,8 +48,9 @@ public static class Host
 				break;
 			case "type": Input.Type(rest); Engine.Frame(); break;
 			case "button":
-				var button = UnityEngine.Object.FindObjectsOfType(typeof(UIButton)).Cast<UIButton>().First(b => b.name == w[1]);
-				if (w[2] == "press") { button.Press(); Engine.Frame(); } else button.Hold(w[2] == "hold");
+				var button = UnityEngine.Object.FindObjectsOfType(typeof(UIButton)).Cast<UIButton>().FirstOrDefault(b => b.name == w[1]);
+				if (button == null) output.WriteLine("no button named " + w[1] + " is shown");
+				else if (w[2] == "press") { button.Press(); Engine.Frame(); } else button.Hold(w[2] == "hold");
 				break;
 			case "send":
 				if (!Engine.SendMessageTo(w[1], w[2], w.Length > 3 ? new object[] { string.Join(" ", w.Skip(3)) } : new object[0]))
@@ -108,7 +109,12 @@ public static class Host
 		s.AppendLine(string.Format(CultureInfo.InvariantCulture, "== {0} (scene {1}), frame {2}, time {3:0.00} s, time scale {4}, quality {5} ==",
 			Application.loadedLevelName, Application.loadedLevel, Time.frameCount, Time.time, Time.timeScale, QualitySettings.currentLevel));
 		foreach (var d in GUI.LastFrame) s.AppendLine("gui " + d);
-		foreach (var t in All<SpriteText>()) if (t.Text.Length > 0) s.AppendLine("text " + t.name + ": \"" + t.Text + "\" size " + N(t.characterSize));
+		foreach (var t in All<SpriteText>().Where(t => t.Text.Length > 0))
+		{
+			var runs = t.Runs();
+			s.AppendLine("text " + t.name + ": \"" + string.Concat(runs.Select(r => r.Value)) + "\" size " + N(t.characterSize)
+				+ (runs.All(r => r.Key.Equals(Color.white)) ? "" : ", colours " + string.Join(", ", runs.Select(r => r.Key + " \"" + r.Value + "\""))));
+		}
 		foreach (var t in All<GUIText>()) if (t.text.Length > 0) s.AppendLine("guitext " + t.name + ": \"" + t.text + "\"");
 		foreach (var t in All<TextMesh>()) s.AppendLine("mesh " + t.transform.root.name + "/" + t.name + ": \"" + t.text + "\"");
 		foreach (var t in All<GUITexture>())
@@ -139,6 +145,10 @@ public static class Program
 	{
 		Host.Start(args.Length > 0 ? args[0] : "game.prefs", Console.Out);
 		string line;
-		while ((line = Console.ReadLine()) != null) Host.Execute(line);
+		while ((line = Console.ReadLine()) != null)
+		{
+			try { Host.Execute(line); }
+			catch (Exception e) { Console.WriteLine("could not carry out \"" + line + "\": " + e.Message); }
+		}
 	}
 }

@@ -143,9 +143,6 @@ public static class Scenes
 		var ramp = Obj("Ramp", root.transform, new Vector3(5, 0.5f, 45));
 		ramp.transform.localEulerAngles = new Vector3(-25, 0, 0);
 		Box(ramp, new Vector3(30, 6, 14), false, new Vector3(0, -3f, 0));
-		Gap(root.transform, "GAP", "Gaps", "GAP_RAMP", new Vector3(5, 6, 75), new Vector3(30, 12, 1), false);
-		Gap(root.transform, "GAP", "Gaps", "GAP_CANYON", new Vector3(40, 2, 30), new Vector3(10, 4, 1), false);
-		Gap(root.transform, "Looping", "Loopings", "LOOPING", new Vector3(5, 2, 140), new Vector3(30, 4, 1), true);
 		var respawn = Obj("RespawnZone", root.transform, new Vector3(0, -40, 0));
 		Box(respawn, new Vector3(2000, 10, 2000), true);
 		respawn.AddComponent<RespawnTrigger>();
@@ -273,6 +270,11 @@ public static class Scenes
 		With<Speedmeter>(Obj("SpeedometerNeedle", null, Vector3.zero), s => { });
 		foreach (var spawn in new[] { new Vector3(0, 0.5f, 0), new Vector3(10, 0.5f, 0) })
 			Obj("Spawnpoint", null, spawn, "Spawnpoint");
+		// The gap and looping triggers stand in the scene, where Scoreboard.Start counts them. A car
+		// driving straight from a spawn point jumps the ramp gap, then passes the canyon gap and the looping.
+		Gap(null, "GAP", "Gaps", "GAP_RAMP", new Vector3(5, 6, 75), new Vector3(30, 12, 1), false);
+		Gap(null, "GAP", "Gaps", "GAP_CANYON", new Vector3(5, 2, 110), new Vector3(30, 4, 1), false);
+		Gap(null, "Looping", "Loopings", "LOOPING", new Vector3(5, 2, 140), new Vector3(30, 4, 1), true);
 
 		var gui = Obj("GUI", null, Vector3.zero);
 		var score = Text("Score", gui.transform);

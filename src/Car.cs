@@ -494,9 +494,8 @@ public class Car : MonoBehaviour {
 					motorInput = 0 + Input.GetAxis("Vertical");;
 				}
 			}else{ //Method with buttons 
-				// Mathf.Clamp(0, -1, 1) evaluates to 0, so steering comes from the Horizontal axis
-				// alone.
-				steeringInput = Mathf.Clamp(0, -1, 1) + Input.GetAxis("Horizontal");
+				// The device's left-right tilt in landscape (-acceleration.y) steers, plus the Horizontal axis.
+				steeringInput = Mathf.Clamp(-Input.acceleration.y, -1, 1) + Input.GetAxis("Horizontal");
 				// The priority is boost, then gas, then brake, then the Vertical axis. The boost
 				// button also accelerates.
 				if(GameMenuEz.SP.GetBoostButton()){

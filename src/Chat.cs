@@ -80,7 +80,6 @@ public class Chat : MonoBehaviour {
 			if(inputField.Length > 0){
 				string str = "\\cE6E6E6FF"+playerName+":\\cffffffff "+inputField.Replace("\n", string.Empty); 
 				ApplyGlobalChatText(str, 1);
-				ApplyGlobalChatText(str, 0);	
 				inputField = string.Empty;
 				GUI.UnfocusWindow();
 				lastUnfocus = Time.time;
@@ -107,7 +106,6 @@ public class Chat : MonoBehaviour {
 
 	public void addGameChatMessage(string str){
 
-		ApplyGlobalChatText(str, 0);
 		ApplyGlobalChatText(str, 0);
 	}
 	

@@ -23,9 +23,8 @@ public class FPSCounter : MonoBehaviour {
 		public Texture FPSPixel;
 
 		void Awake(){
-				// Set when autoOptimize is 1 (the default), and then the automatic quality changes
-				// never run.
-				MANUALLYCHANGEDQ = PlayerPrefs.GetInt("autoOptimize",1)==1;
+				// Set when autoOptimize is 0; the default 1 lets the automatic quality changes run.
+				MANUALLYCHANGEDQ = PlayerPrefs.GetInt("autoOptimize",1)==0;
 				lastFrameCount = Time.frameCount;
 				lastTime = Time.time;
 		}

@@ -61,9 +61,8 @@ public class JSON : MonoBehaviour {
 				}
 				isArray = true;
 			}else if(chr == ']' || chr == '}'){
-				// currentString is never null, so this always runs, and an empty value is stored
-				// even after a nested close.
-				if(passedString || currentString != null){
+				// A value is stored only after a quoted string or a bare value was read.
+				if(passedString || currentString != ""){
 					if(isArray){
 						arrayData.Add(currentString);
 					}else{
@@ -91,7 +90,7 @@ public class JSON : MonoBehaviour {
 				passedString = false;
 				currentString = "";
 			}else if(chr == ','){
-				if(passedString || currentString != null){
+				if(passedString || currentString != ""){
 					if(isArray){
 						arrayData.Add(currentString);
 					}else{
@@ -107,7 +106,7 @@ public class JSON : MonoBehaviour {
 			}
 		}
 		
-		if(passedString || currentString != null){
+		if(passedString || currentString != ""){
 			if(isArray){
 				arrayData.Add(currentString);
 			}else{

@@ -631,11 +631,11 @@ public class MainMenuGUI : MonoBehaviour
 	private void StartChallenge(int nr, int par)
 	{
 		string eventName = "StartGame_Coins";
-		if (nr <= 6)
+		if (nr > 3 && nr <= 6)
 		{
 			eventName = "StartGame_Checkpoints";
 		}
-		else
+		else if (nr > 6)
 		{
 			eventName = "StartGame_Score";
 		}

@@ -14,7 +14,7 @@ public class ScoreInfo {
 
 
 /// <summary>
-/// Score state is static, so it lasts across scenes; Awake resets only score.
+/// Score state is static, so it lasts across scenes; Awake resets score and Start the gap and looping finds.
 /// </summary>
 public class Scoreboard : MonoBehaviour {
 	public GUISkin skin;
@@ -80,9 +80,10 @@ public class Scoreboard : MonoBehaviour {
 		nextRanksScore = 1000;
 		nextRankPlayer="Loading..";
 		messagesList = new ArrayList();
-		// Both totals are one more than the tagged objects found.
-		totalLoopings = GameObject.FindGameObjectsWithTag("Loopings").Length +1;
-		totalGaps = GameObject.FindGameObjectsWithTag("Gaps").Length +1;
+		// Both totals are the tagged objects found, and each level counts its finds from 0.
+		totalLoopings = GameObject.FindGameObjectsWithTag("Loopings").Length;
+		totalGaps = GameObject.FindGameObjectsWithTag("Gaps").Length;
+		loopingCount = gapCount = 0;
 		playerName = PlayerPrefs.GetString("playerName");
 		lastHighscorePosting = Time.time-10.0f;
 

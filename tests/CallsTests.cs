@@ -57,8 +57,12 @@ public class CallsTests
 	[Fact]
 	public void JsonKeepsEveryValueAsTextInNestedTables()
 	{
-		Hashtable data = JSON.ParseJSON("{\"name\":\"Bull\",\"price\":150,\"stars\":[\"3\",\"4\"],\"owner\":{\"id\":\"7\"}}");
+		Hashtable data = JSON.ParseJSON("{\"name\":\"Bull\",\"note\":\"\",\"price\":150,\"stars\":[\"3\",\"4\"],\"cars\":[{\"id\":\"1\"},{\"id\":\"2\"}],\"owner\":{\"id\":\"7\"}}");
 		Assert.Equal("Bull", data["name"]);
+		Assert.Equal("", data["note"]);
+		Assert.Equal(2, ((ArrayList)data["cars"]).Count);
+		Assert.Equal("2", ((Hashtable)((ArrayList)data["cars"])[1])["id"]);
+		Assert.False(data.ContainsKey(""));
 		Assert.Equal("150", data["price"]);
 		Assert.Equal("4", ((ArrayList)data["stars"])[1]);
 		Assert.Equal("7", ((Hashtable)data["owner"])["id"]);

@@ -74,12 +74,16 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L3_TiltModeUsesTheGasAndBoostButtonsAndTiltSpinsTheCarInTheAir()
+	public void L3_TiltModeUsesTheGasAndBoostButtonsAndTiltSteersAndSpinsTheCarInTheAir()
 	{
 		using (var p = new Play(() => PlayerPrefs.SetInt("useSlide", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
 			Car car = p.Car;
-			p.Do("button GasButton hold", "run 200", "button GasButton release");
+			p.Do("button GasButton hold", "run 100", "tilt 0 0.5 0", "run 20");
+			Assert.True(car.transform.forward.x < -0.1f);
+			p.Do("tilt 0 -0.5 0", "run 40");
+			Assert.True(car.transform.forward.x > 0.1f);
+			p.Do("tilt 0 0 0", "run 60", "button GasButton release");
 			Assert.True(car.transform.position.z > 15f);
 			float boost = car.speedBoost;
 			p.Do("button BoostButton hold", "run 10", "button BoostButton release");
@@ -152,23 +156,30 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L6_AGapScoresOnceTurnsGreenAndFindingThemAllGivesTheBonus()
+	public void L6_AGapScoresOnceTurnsGreenAndFindingThemAllGivesTheBonusInEachLevel()
 	{
 		using (var p = Desert())
 		{
 			string s = p.Do("axis Vertical 1", "run 320", "screen");
 			Assert.Contains("text Text: \"Ramp gap!\"", s);
-			Assert.Contains("text Text: \"You found all gaps! 1000 points\"", s);
-			Assert.Contains("text Score: \"Score: 1025\"", s);
+			Assert.DoesNotContain("You found all gaps", s);
+			Assert.Contains("text Score: \"Score: 25\"", s);
 			Assert.Equal(2, s.Split('\n').Count(l => l.StartsWith("look GAP/Post: gapGreen")));
-			Assert.Equal(1, Scoreboard.gapCount);
-			var gap = UnityEngine.Object.FindObjectsOfType(typeof(ScoreColliderScript)).Cast<ScoreColliderScript>().First(g => g.message == "Ramp gap!");
-			gap.OnTriggerEnter(p.Car.collider);
-			Assert.Equal(1025, Scoreboard.score);
-			p.Do("axis Vertical 0", "run 160");
+			s = p.Do("run 100", "axis Vertical 0", "screen");
+			Assert.Contains("text Text: \"Canyon gap!\"", s);
+			Assert.Contains("text Text: \"You found all gaps! 1000 points\"", s);
+			Assert.Contains("text Score: \"Score: 1050\"", s);
+			var gap = UnityEngine.Object.FindObjectsOfType(typeof(ScoreColliderScript)).Cast<ScoreColliderScript>().First(g => g.message == "Canyon gap!");
 			gap.OnTriggerEnter(p.Car.collider);
 			Assert.Equal(1050, Scoreboard.score);
-			Assert.Equal(1, Scoreboard.gapCount);
+			p.Do("run 160");
+			int score = Scoreboard.score;
+			gap.OnTriggerEnter(p.Car.collider);
+			Assert.Equal(score + 25, Scoreboard.score);
+			Assert.Equal(2, Scoreboard.gapCount);
+			p.Do(Play.MenuZone, "click 640 500", "run 3", Play.StartPlaying, "axis Vertical 1");
+			Assert.DoesNotContain("You found all gaps", p.Do("run 320", "screen"));
+			Assert.Contains("text Text: \"You found all gaps! 1000 points\"", p.Do("run 100", "screen"));
 		}
 	}
 }
@@ -188,7 +199,7 @@ public class EventTests
 			Assert.DoesNotContain("EventText", p.Do("run 740", "screen"));
 			string s = Texts(p.Do("run 30", "screen"));
 			Assert.Contains("text Text: \"Coin event! Collect 15 coins\"", s);
-			Assert.Contains("Event: RGBA(1.000, 0.922, 0.016, 1.000)Collect 15 coins", s);
+			Assert.Contains("text EventText: \"Event: Collect 15 coins\nCollected coins: 0\" size 1, colours RGBA(1.000, 0.000, 0.000, 1.000) \"Event: \", RGBA(1.000, 0.922, 0.016, 1.000) \"Collect 15 coins\nCollected coins: \", RGBA(1.000, 0.000, 0.000, 1.000) \"0\"", p.Screen);
 			Assert.Matches("EventTime: \"[34]:[05]\\d\"", s);
 			p.Do("axis Vertical 1", "run 150", "axis Vertical 0");
 			s = Texts(p.Screen);
@@ -225,7 +236,7 @@ public class EventTests
 		{
 			p.ToLevel(Play.Desert, Play.Score1000).Do("run 99");
 			Assert.Contains("\"Score event! Gain 1000 points\"", p.Screen);
-			string s = p.Do("axis Vertical 1", "run 330", "axis Vertical 0", "screen");
+			string s = p.Do("axis Vertical 1", "run 430", "axis Vertical 0", "screen");
 			Assert.Contains("\"You completed the challenge!\"", s);
 			Assert.Contains("time scale 0", s);
 			Assert.Contains("Desert (scene 2)", p.Do("run 150", "screen"));
@@ -260,7 +271,7 @@ public class EventTests
 			Assert.Equal(2, s.Split('\n').Count(l => l.StartsWith("look GAP/Post: gapPurple")));
 			s = p.Do("axis Vertical 1", "run 330", "screen");
 			Assert.Contains("\"You jumped the purple gap!\"", s);
-			Assert.Contains("Score: 2025\"", s);
+			Assert.Contains("Score: 1025\"", s);
 			Assert.DoesNotContain("gapPurple", s);
 			Assert.Contains("CDcredits = 125", p.Do("prefs"));
 		}
@@ -325,17 +336,23 @@ public class GameMenuTests
 public class SceneryTests
 {
 	[Fact]
-	public void L11_ZeroTogglesTheFiguresAndWithoutAutoOptimizeTheQualityFollowsTheFps()
+	public void L11_ZeroTogglesTheFiguresAndTheQualityFollowsTheFpsUnlessAutoOptimizeIsOff()
 	{
-		using (var p = new Play(() => PlayerPrefs.SetInt("autoOptimize", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
 			p.Do("press 0", "run 30");
 			Assert.Contains("guitext FPSCounter: \"Press 0 to hide\nLowest:50 Highest:50\nLast:50 Avg:", p.Screen);
 			p.Do("press 0");
 			Assert.DoesNotContain("guitext FPSCounter", p.Screen);
-			string log = p.Do("run 250");
-			Assert.Contains("Quality Adjuster: higher settings, now:Beautiful/6", log);
-			Assert.Equal(QualityLevel.Beautiful, QualitySettings.currentLevel);
+			string log = p.Do("run 2300");
+			int beautiful = log.IndexOf("Quality Adjuster: higher settings, now:Beautiful/6");
+			Assert.InRange(log.IndexOf("Quality Adjuster: higher settings, now:Fantastic/6"), beautiful + 1, log.Length);
+			Assert.Equal(QualityLevel.Fantastic, QualitySettings.currentLevel);
+		}
+		using (var p = new Play(() => PlayerPrefs.SetInt("autoOptimize", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		{
+			Assert.DoesNotContain("Quality Adjuster", p.Do("run 600"));
+			Assert.Equal(QualityLevel.Good, QualitySettings.currentLevel);
 		}
 	}
 
@@ -441,6 +458,7 @@ public class ChatTests
 			p.Do("press return", "run 1");
 			Assert.False(Chat.usingChat);
 			string s = p.Screen;
+			Assert.Single(Lines(s));
 			Assert.Contains("gui label \"You:\" @430,120 395x15 RGBA(0.902, 0.902, 0.902, 1.000)", s);
 			Assert.Contains("gui label \" hello\" @462,120", s);
 			Assert.Contains("gui textfield \"\"", s);
@@ -456,15 +474,16 @@ public class ChatTests
 		{
 			p.Do("send Chat addGameChatMessage " + new string('a', 100) + new string('b', 50), "run 1");
 			string[] lines = Lines(p.Screen);
-			Assert.Equal(4, lines.Length);
+			Assert.Equal(2, lines.Length);
 			Assert.Equal(new string('a', 71), lines[0].Split('"')[1]);
 			Assert.Equal("   " + new string('a', 29) + new string('b', 40), lines[1].Split('"')[1]);
-			for (int i = 1; i <= 4; i++) p.Do("send Chat postRecord line" + i);
+			for (int i = 1; i <= 5; i++) p.Do("send Chat postRecord line" + i);
 			p.Do("run 1");
 			lines = Lines(p.Screen);
 			Assert.Equal(6, lines.Length);
-			Assert.StartsWith("gui label \"Youline2\" @430,40", lines[0]);
-			Assert.StartsWith("gui label \"Youline4\" @430,120", lines[5]);
+			Assert.StartsWith("gui label \"   " + new string('a', 29), lines[0]);
+			Assert.StartsWith("gui label \"Youline1\" @430,56", lines[1]);
+			Assert.StartsWith("gui label \"Youline5\" @430,120", lines[5]);
 		}
 	}
 }

@@ -27,7 +27,6 @@ public sealed class Play : IDisposable
 		AudioListener.volume = 1;
 		Host.ShaderSupported = true;
 		UnityEngine.Random.InitState(seed);
-		Scoreboard.gapCount = Scoreboard.loopingCount = 0;
 		Scoreboard.bestAirTime = Scoreboard.bestJump = Scoreboard.bestAngles = 0;
 		Chat.usingChat = false;
 		APIFunctions.totalPlayTime = 0;

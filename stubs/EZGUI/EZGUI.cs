@@ -1,7 +1,9 @@
 // Stand-in for the EZ GUI controls the scripts use (a commercial Unity GUI package): sprite
-// buttons with input delegates, a progress bar, sprite text and a scroll list. Nothing is drawn;
-// the host presses buttons by object name and prints the texts.
+// buttons with input delegates, a progress bar, sprite text with inline colour tags and a scroll
+// list. Nothing is drawn; the host presses buttons by object name and prints the texts.
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public struct POINTER_INFO
@@ -43,10 +45,37 @@ public class UIProgressBar : AutoSpriteControlBase
 
 public class SpriteText : MonoBehaviour
 {
+	// Inline colour tags: a Color written as text, "RGBA(r, g, b, a)", or "[#RRGGBB]" / "[#RRGGBBAA]".
+	static readonly Regex colourTag = new Regex(@"RGBA\(([\d.]+), ([\d.]+), ([\d.]+), ([\d.]+)\)|\[#([0-9A-Fa-f]{6}(?:[0-9A-Fa-f]{2})?)\]");
+
 	public string Text = string.Empty;
 	public float characterSize = 1f;
 
 	public void SetCharacterSize(float size) { characterSize = size; }
+
+	/// <summary>What is drawn: the text between the tags, each run in the colour of the tag before it.</summary>
+	public List<KeyValuePair<Color, string>> Runs()
+	{
+		var runs = new List<KeyValuePair<Color, string>>();
+		Color colour = Color.white;
+		int at = 0;
+		foreach (Match tag in colourTag.Matches(Text))
+		{
+			if (tag.Index > at) runs.Add(new KeyValuePair<Color, string>(colour, Text.Substring(at, tag.Index - at)));
+			colour = tag.Groups[5].Success ? Hex(tag.Groups[5].Value) : new Color(F(tag.Groups[1]), F(tag.Groups[2]), F(tag.Groups[3]), F(tag.Groups[4]));
+			at = tag.Index + tag.Length;
+		}
+		if (at < Text.Length) runs.Add(new KeyValuePair<Color, string>(colour, Text.Substring(at)));
+		return runs;
+	}
+
+	static float F(Group g) { return float.Parse(g.Value, CultureInfo.InvariantCulture); }
+
+	static Color Hex(string hex)
+	{
+		System.Func<int, float> part = i => int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber) / 255f;
+		return new Color(part(0), part(2), part(4), hex.Length == 8 ? part(6) : 1f);
+	}
 }
 
 public class UIListItem : AutoSpriteControlBase { }

@@ -63,7 +63,9 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static QualityLevel currentLevel = QualityLevel.Good;
+		static QualityLevel level = QualityLevel.Good;
+		/// <summary>Only the six levels, Fastest to Fantastic, exist; a step past either end stays there.</summary>
+		public static QualityLevel currentLevel { get { return level; } set { level = (QualityLevel)Mathf.Clamp((int)value, 0, 5); } }
 		public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
 	}
 
