@@ -125,9 +125,9 @@ public static class Scenes
 
 	static Material green = Mat("gapGreen"), red = Mat("gapRed"), blue = Mat("gapPurple");
 
-	static GameObject Gap(Transform parent, string name, string tag, string message, Vector3 at, Vector3 size, bool looping)
+	static GameObject Gap(string name, string tag, string message, Vector3 at, Vector3 size, bool looping)
 	{
-		var gap = Obj(name, parent, at, tag);
+		var gap = Obj(name, null, at, tag);
 		Box(gap, size, true);
 		Sound(gap, null);
 		With<ScoreColliderScript>(gap, s => { s.isLooping = looping; s.message = message; s.greenMat = green; s.redMat = red; s.blauwMat = blue; s.gapSound = Clip("gap"); });
@@ -272,9 +272,9 @@ public static class Scenes
 			Obj("Spawnpoint", null, spawn, "Spawnpoint");
 		// The gap and looping triggers stand in the scene, where Scoreboard.Start counts them. A car
 		// driving straight from a spawn point jumps the ramp gap, then passes the canyon gap and the looping.
-		Gap(null, "GAP", "Gaps", "GAP_RAMP", new Vector3(5, 6, 75), new Vector3(30, 12, 1), false);
-		Gap(null, "GAP", "Gaps", "GAP_CANYON", new Vector3(5, 2, 110), new Vector3(30, 4, 1), false);
-		Gap(null, "Looping", "Loopings", "LOOPING", new Vector3(5, 2, 140), new Vector3(30, 4, 1), true);
+		Gap("GAP", "Gaps", "GAP_RAMP", new Vector3(5, 6, 75), new Vector3(30, 12, 1), false);
+		Gap("GAP", "Gaps", "GAP_CANYON", new Vector3(5, 2, 110), new Vector3(30, 4, 1), false);
+		Gap("Looping", "Loopings", "LOOPING", new Vector3(5, 2, 140), new Vector3(30, 4, 1), true);
 
 		var gui = Obj("GUI", null, Vector3.zero);
 		var score = Text("Score", gui.transform);
