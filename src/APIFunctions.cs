@@ -100,6 +100,8 @@ public class APIFunctions : MonoBehaviour
 		
 		unlockedCarsString = PlayerPrefs.GetString("unlockedcars", string.Empty);	
 		
+		totalPlayTime = int.Parse(PlayerPrefs.GetString("totalPlayTime", "0"));
+		
 		initialized = true;
 		
 	}
@@ -254,6 +256,7 @@ public class APIFunctions : MonoBehaviour
 				}
 				
 				PlayerPrefs.SetString("playerName", toevoeging);
+				username = toevoeging;
 			}
 			else if(operation == "NetlogToken")
 			{

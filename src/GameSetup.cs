@@ -280,8 +280,8 @@ public class GameSetup : MonoBehaviour {
 	private IEnumerator SpawnOnNetwork(Vector3 pos, Quaternion rot, int carNr, string playerName, bool amOwner, PhotonPlayer np){
 		if (!AssetBundleLoader.IsCarReady(carNr)){
 			StartCoroutine(AssetBundleLoader.LoadCars(this));
-			// Yielding a bool only waits one frame, not until the car is ready.
-			yield return AssetBundleLoader.IsCarReady(carNr);
+			while(!AssetBundleLoader.IsCarReady(carNr))
+				yield return 0;
 		} 		
 		GameObject carPrefab = AssetBundleLoader.GetCar(carNr);
 		GameObject newCar = Instantiate(carPrefab, pos,rot) as GameObject;

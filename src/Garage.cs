@@ -525,13 +525,13 @@ public class Garage : MonoBehaviour
 	
 	public void SelectCar(int to)
 	{
-		if(!unlockedCar[currentCarNr])
+		if(!unlockedCar[to])
 		{
 			Debug.LogError("Trying to switch to invalid car" + to);
 			return;
 		}
 		
-		PlayerPrefs.SetInt("carInt", currentCarNr);
+		PlayerPrefs.SetInt("carInt", to);
 		
 		
 		selectedCar = to;

@@ -100,9 +100,9 @@ public class JSON : MonoBehaviour {
 					passedString = false;
 					currentString = "";
 				}
-			}else{
+			}else if(!char.IsWhiteSpace(chr)){
 				currentString += chr;
-				// This will read in numbers and "truesfalsesnulls"
+				// This will read in numbers and "truesfalsesnulls"; whitespace between tokens is skipped
 			}
 		}
 		

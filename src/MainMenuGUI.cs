@@ -639,7 +639,7 @@ public class MainMenuGUI : MonoBehaviour
 		{
 			eventName = "StartGame_Score";
 		}
-		SpilAPI.SP.instance.TrackEvent("StartGame_" + eventName);
+		SpilAPI.SP.instance.TrackEvent(eventName);
 		// The parameter and number are written to PlayerPrefs before the switch to "playnow",
 		// because the level scene loads from there.
 		PlayerPrefs.SetInt("challengeParameter", par);

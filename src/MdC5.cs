@@ -16,6 +16,7 @@ public class MdC5 : MonoBehaviour {
         // Tiivistetään
         MD5CryptoServiceProvider md5 =  new MD5CryptoServiceProvider();
         byte[] hashBytes = md5.ComputeHash(bytes);
+        md5.Clear();
        
         // Muutetaan tavutaulukko merkkijonoksi
         string hashString = "";

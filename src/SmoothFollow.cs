@@ -72,7 +72,7 @@ public class SmoothFollow : MonoBehaviour {
 		}
 		
 		// At load, there must not be an object colliding
-		if(Time.timeSinceLevelLoad > 3.0f) {
+		if(Time.timeSinceLevelLoad > 3.0f && target) {
 			
 			// Check Collision
 			Vector3 camVector = myTrans.position - target.position; // Offset am.trans.position with this.m_Target.transform.position;

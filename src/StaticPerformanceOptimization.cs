@@ -118,7 +118,7 @@ public class StaticPerformanceOptimization : MonoBehaviour
 
 		bool slowCard = false;
 
-		if (!shaderDetectFragmentPrograms.isSupported)
+		if (shaderDetectFragmentPrograms && !shaderDetectFragmentPrograms.isSupported)
 		{
 			Debug.Log("Old graphics card detected");
 			slowCard = true;

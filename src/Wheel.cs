@@ -348,8 +348,8 @@ public class Wheel : MonoBehaviour {
 			// Sideways friction forces
 			Vector3 sidewaysFrictionForce = myTrans.TransformDirection(new Vector3(-sideSlipAngle, 0, 0)) * usedSideFriction;
 
-			// Reset sideslip
-			sideSlip = 0.0f;			
+			// Compute the sideways stiffness based on slip
+			sideSlip = Mathf.Lerp(sidewaysFrictionForce.magnitude / sidewaysSlipForce, sideSlipAngle / sidewaysSlipVelocity, sidewaysStiffnessFactor);
 			
 			// Sideways damping forces - velocity
 			nVel = base.transform.InverseTransformDirection( pointVelocity );

@@ -57,7 +57,7 @@ public class CallsTests
 	[Fact]
 	public void JsonKeepsEveryValueAsTextInNestedTables()
 	{
-		Hashtable data = JSON.ParseJSON("{\"name\":\"Bull\",\"note\":\"\",\"price\":150,\"stars\":[\"3\",\"4\"],\"cars\":[{\"id\":\"1\"},{\"id\":\"2\"}],\"owner\":{\"id\":\"7\"}}");
+		Hashtable data = JSON.ParseJSON("{\"name\" : \"Bull\" ,\"note\":\"\",\n \"price\": 150 ,\"stars\":[\"3\", \"4\"],\"cars\":[{\"id\":\"1\"} , {\"id\":\"2\"}],\"owner\":{\"id\":\"7\"}\n}");
 		Assert.Equal("Bull", data["name"]);
 		Assert.Equal("", data["note"]);
 		Assert.Equal(2, ((ArrayList)data["cars"]).Count);

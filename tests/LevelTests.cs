@@ -35,6 +35,11 @@ public class LevelTests
 		using (var p = new Play(() => PlayerPrefs.SetInt("useSlide", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
 			Car car = p.Car;
+			// A standing car pushed sideways slides, and its back wheel's slip sound plays.
+			p.Do("run 100");
+			car.rigidbody.velocity = car.transform.TransformDirection(new Vector3(8, 0, 0));
+			p.Do("run 2");
+			Assert.Contains("sound WheelBackRight: skid", p.Screen);
 			p.Do("axis Vertical 1", "run 150");
 			Assert.True(car.transform.position.z > 20f);
 			Assert.True(car.audio.pitch > 0.6f);
@@ -301,7 +306,7 @@ public class GameMenuTests
 	[Fact]
 	public void L9_TheInGameMenuPausesAndOffersHelpOptionsRestartAndExit()
 	{
-		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
+		using (var p = new Play(() => PlayerPrefs.SetString("totalPlayTime", "100")).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
 			p.Do("run 50", Play.MenuZone);
 			string s = p.Screen;
@@ -328,7 +333,7 @@ public class GameMenuTests
 			Assert.Contains("gui texture <freeroahelp>", s);
 			p.Do(Play.StartPlaying, "run 150", Play.MenuZone, "click 640 400", "run 2");
 			Assert.Contains("MainMenu (scene 1)", p.Screen);
-			Assert.Contains("totalPlayTime = 3", p.Do("prefs"));
+			Assert.Contains("totalPlayTime = 103", p.Do("prefs"));
 		}
 	}
 }
@@ -367,6 +372,9 @@ public class SceneryTests
 			Assert.Contains("quality Fast", s);
 			Assert.Contains("terrain Terrain: pixel error 25, trees 1250, billboards 18, details 0", s);
 			Assert.Contains("glow off", s);
+			// Without a detection shader the card's name is still checked.
+			((StaticPerformanceOptimization)UnityEngine.Object.FindObjectOfType(typeof(StaticPerformanceOptimization))).shaderDetectFragmentPrograms = null;
+			Assert.Contains("Slow Intel card detected", p.Do("send PerformanceOptimizer OnLevelWasLoaded"));
 		}
 		using (var p = new Play().ToMenu())
 		{

@@ -147,7 +147,7 @@ public class MenuTests
 			Assert.Contains("MainMenu (scene 1)", p.Screen);
 			p.Do("click 700 770", "run 2", "click 700 770", "run 2");
 			Assert.Contains("\"Best score: 777\"", p.Screen);
-			Assert.Contains("[SpilAPI] TrackEvent StartGame_StartGame_Coins\n", p.Do(Play.PlayNow, "run 2", Play.Green, "run 20", Play.Coins15, "run 3"));
+			Assert.Contains("[SpilAPI] TrackEvent StartGame_Coins\n", p.Do(Play.PlayNow, "run 2", Play.Green, "run 20", Play.Coins15, "run 3"));
 			s = p.Screen;
 			Assert.Contains("Green (scene 3)", s);
 			Assert.Contains("gui texture <coinshelp>", s);
