@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The project's own classes and the calls U1-U4, without a scene.</summary>
+/// <summary>The project's own classes and calls, without a scene.</summary>
 public class CallsTests
 {
 	class Caller : MonoBehaviour { }

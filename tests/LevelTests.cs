@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs L1-L14: the two levels, run from the start through the menu.</summary>
+/// <summary>The two levels, run from the start through the menu.</summary>
 public class LevelTests
 {
 	static Play Desert(string mode = Play.FreeRoam) { return new Play().ToMenu().ToLevel(Play.Desert, mode); }
 
 	[Fact]
-	public void L1_TheLevelStartsPausedWithItsHelpAndTheCarAtASpawnPoint()
+	public void TheLevelStartsPausedWithItsHelpAndTheCarAtASpawnPoint()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -30,7 +30,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L2_KeysDriveAndSteerTheCarWhileTheGaugesFollow()
+	public void KeysDriveAndSteerTheCarWhileTheGaugesFollow()
 	{
 		using (var p = new Play(() => PlayerPrefs.SetInt("useSlide", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -56,7 +56,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L3_SlideZonesDriveAndBoostDrainsAndRefills()
+	public void SlideZonesDriveAndBoostDrainsAndRefills()
 	{
 		using (var p = Desert())
 		{
@@ -79,7 +79,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L3_TiltModeUsesTheGasAndBoostButtonsAndTiltSteersAndSpinsTheCarInTheAir()
+	public void TiltModeUsesTheGasAndBoostButtonsAndTiltSteersAndSpinsTheCarInTheAir()
 	{
 		using (var p = new Play(() => PlayerPrefs.SetInt("useSlide", 0)).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -101,7 +101,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L4_ResetByKeyOrZoneOncePerTwoSecondsAndNotWithTheMenuOpen()
+	public void ResetByKeyOrZoneOncePerTwoSecondsAndNotWithTheMenuOpen()
 	{
 		using (var p = Desert())
 		{
@@ -121,7 +121,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L4_TheRespawnTriggerAndTheStuckHint()
+	public void TheRespawnTriggerAndTheStuckHint()
 	{
 		using (var p = Desert())
 		{
@@ -143,7 +143,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L5_JumpsAndFlipsScoreAndTheBestScoreIsSaved()
+	public void JumpsAndFlipsScoreAndTheBestScoreIsSaved()
 	{
 		using (var p = Desert())
 		{
@@ -161,7 +161,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void L6_AGapScoresOnceTurnsGreenAndFindingThemAllGivesTheBonusInEachLevel()
+	public void AGapScoresOnceTurnsGreenAndFindingThemAllGivesTheBonusInEachLevel()
 	{
 		using (var p = Desert())
 		{
@@ -197,7 +197,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void L7_ARandomEventStartsAfterFifteenSecondsAndAWinPaysOut()
+	public void ARandomEventStartsAfterFifteenSecondsAndAWinPaysOut()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.RandomEvents))
 		{
@@ -218,7 +218,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void L7_AnEventThatTimesOutFailsWithoutPointsAndTheNextFollows()
+	public void AnEventThatTimesOutFailsWithoutPointsAndTheNextFollows()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.RandomEvents))
 		{
@@ -235,7 +235,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void L8_AWonChallengeIsStoredAndTheGameReturnsToTheChallengeList()
+	public void AWonChallengeIsStoredAndTheGameReturnsToTheChallengeList()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -283,7 +283,7 @@ public class EventTests
 	}
 
 	[Fact]
-	public void L8_AFailedChallengeIsNotStored()
+	public void AFailedChallengeIsNotStored()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -304,7 +304,7 @@ public class EventTests
 public class GameMenuTests
 {
 	[Fact]
-	public void L9_TheInGameMenuPausesAndOffersHelpOptionsRestartAndExit()
+	public void TheInGameMenuPausesAndOffersHelpOptionsRestartAndExit()
 	{
 		using (var p = new Play(() => PlayerPrefs.SetString("totalPlayTime", "100")).ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -341,7 +341,7 @@ public class GameMenuTests
 public class SceneryTests
 {
 	[Fact]
-	public void L11_ZeroTogglesTheFiguresAndTheQualityFollowsTheFpsUnlessAutoOptimizeIsOff()
+	public void ZeroTogglesTheFiguresAndTheQualityFollowsTheFpsUnlessAutoOptimizeIsOff()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -362,7 +362,7 @@ public class SceneryTests
 	}
 
 	[Fact]
-	public void L12_ASlowCardLowersDetailAndQualityAndTurnsOffTheGlowOnEachLoad()
+	public void ASlowCardLowersDetailAndQualityAndTurnsOffTheGlowOnEachLoad()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -392,7 +392,7 @@ public class SceneryTests
 	}
 
 	[Fact]
-	public void L13_CloudsScrollNameTagsFaceTheCameraAndGuiScalingFollowsTheScreen()
+	public void CloudsScrollNameTagsFaceTheCameraAndGuiScalingFollowsTheScreen()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -413,7 +413,7 @@ public class SceneryTests
 	}
 
 	[Fact]
-	public void L14_NetworkCallbacksWorkOffline()
+	public void NetworkCallbacksWorkOffline()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -450,7 +450,7 @@ public class ChatTests
 	}
 
 	[Fact]
-	public void L10_EnterFocusesTheChatAndPostsTheLineWhileKeysLeaveTheCarAlone()
+	public void EnterFocusesTheChatAndPostsTheLineWhileKeysLeaveTheCarAlone()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{
@@ -476,7 +476,7 @@ public class ChatTests
 	}
 
 	[Fact]
-	public void L10_LongLinesAreCutAndSplitAndOnlySixAreKept()
+	public void LongLinesAreCutAndSplitAndOnlySixAreKept()
 	{
 		using (var p = new Play().ToMenu().ToLevel(Play.Desert, Play.FreeRoam))
 		{

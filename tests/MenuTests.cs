@@ -2,13 +2,13 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs M1-M10: the main menu, run from the start.</summary>
+/// <summary>The main menu, run from the start.</summary>
 public class MenuTests
 {
 	static int Today { get { return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds / 86400; } }
 
 	[Fact]
-	public void M1_FirstStartGivesTheWelcomeAndTheMenu()
+	public void FirstStartGivesTheWelcomeAndTheMenu()
 	{
 		using (var p = new Play())
 		{
@@ -26,7 +26,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M2_AnEarlierDayGivesFiftyCreditsAndTheWelcomeBack()
+	public void AnEarlierDayGivesFiftyCreditsAndTheWelcomeBack()
 	{
 		using (var p = new Play(() => { PlayerPrefs.SetString("lastday", (Today - 3) + ""); PlayerPrefs.SetString("CDcredits", "20"); }))
 		{
@@ -37,7 +37,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M2_TheSameDayGivesNothingAndALaterDayTakesEverything()
+	public void TheSameDayGivesNothingAndALaterDayTakesEverything()
 	{
 		using (var p = new Play(() => { PlayerPrefs.SetString("lastday", Today + ""); PlayerPrefs.SetString("CDcredits", "20"); }))
 		{
@@ -63,7 +63,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M3_TheGarageListsAClassCheapestFirstAndTheSelectedCarIsDriven()
+	public void TheGarageListsAClassCheapestFirstAndTheSelectedCarIsDriven()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -86,7 +86,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M4_BuyingACarTakesItsPriceUnlocksSavesAndSelectsIt()
+	public void BuyingACarTakesItsPriceUnlocksSavesAndSelectsIt()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -103,7 +103,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M4_TooFewCreditsOnTheServerShowsTheNotEnoughCreditsWindow()
+	public void TooFewCreditsOnTheServerShowsTheNotEnoughCreditsWindow()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -115,7 +115,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M5_SoundAndSteeringOptionsAreSaved()
+	public void SoundAndSteeringOptionsAreSaved()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -130,7 +130,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M6_PickingALevelShowsItsChallengesAndAChallengeLoadsIt()
+	public void PickingALevelShowsItsChallengesAndAChallengeLoadsIt()
 	{
 		using (var p = new Play(() => { PlayerPrefs.SetInt("challenge_3_1", 1); PlayerPrefs.SetInt("bestscore3", 777); }).ToMenu())
 		{
@@ -159,7 +159,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M7_MoreGamesTracksAndOpensTheSdkPageOrTheStore()
+	public void MoreGamesTracksAndOpensTheSdkPageOrTheStore()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -174,7 +174,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M8_WindowsReachedBySwitchMenuGoBackAndShiftCAddsCredits()
+	public void WindowsReachedBySwitchMenuGoBackAndShiftCAddsCredits()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -194,7 +194,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M9_AdsSkipTheFirstChanceThenWaitFiveMinutesFromTheLastOne()
+	public void AdsSkipTheFirstChanceThenWaitFiveMinutesFromTheLastOne()
 	{
 		using (var p = new Play().ToMenu())
 		{
@@ -209,7 +209,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void M10_PageMessagesSetTheUserAndRefreshTheMoney()
+	public void PageMessagesSetTheUserAndRefreshTheMoney()
 	{
 		using (var p = new Play().ToMenu())
 		{
