@@ -71,7 +71,7 @@ public class CallsTests
 	[Fact]
 	public void Md5SumGivesLowercaseHex()
 	{
-		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MdC5.Md5Sum("abc"));
+		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5.Md5Sum("abc"));
 	}
 
 	[Fact]

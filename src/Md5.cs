@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using System.Text;
 using UnityEngine; 
 
-public class MdC5 : MonoBehaviour {
+public class Md5 : MonoBehaviour {
 
 	/// <summary>
 	/// Returns the MD5 of the UTF-8 bytes as 32 lowercase hex digits.
