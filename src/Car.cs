@@ -309,8 +309,8 @@ public class Car : MonoBehaviour {
 
 
 			// Set the velocity to the gui
-			float speedLavel = speedBoost / maxSpeedBoostTime;
-			GameMenuEz.SetBoostW(speedLavel);
+			float speedLevel = speedBoost / maxSpeedBoostTime;
+			GameMenuEz.SetBoostW(speedLevel);
 		
 			// Save position
 			lastPosition = myTrans.position;

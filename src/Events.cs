@@ -19,7 +19,7 @@ public class Events : MonoBehaviour
 	public SpriteText spriteTextTime;
 	public SpriteText spriteTextEvent;
 	
-	int challengeParamter = 0;
+	int challengeParameter = 0;
 	int thisEventParameter = 0;
 	
 	string eventStatusText = string.Empty;
@@ -46,11 +46,11 @@ public class Events : MonoBehaviour
 
 	void Start()
 	{
-		challengeParamter = 0;
+		challengeParameter = 0;
 		if(GameSetup.SP.GetChallengeNr() != 0)
 		{
 			audio.Play();
-			challengeParamter = PlayerPrefs.GetInt ("challengeParameter", 0); 
+			challengeParameter = PlayerPrefs.GetInt ("challengeParameter", 0); 
 		}
 		
 		scoreboard = Scoreboard.SP;
@@ -123,7 +123,7 @@ public class Events : MonoBehaviour
 
 			if(GameSetup.SP.GetChallengeNr() != 0 && currentEvent == GameEvent.scoregain)
 			{
-				if(GameSetup.SP.localPlayerInfo.score >= challengeParamter)
+				if(GameSetup.SP.localPlayerInfo.score >= challengeParameter)
 				{
 					scoreWaitTime = Time.time - 1;
 				}
@@ -173,9 +173,9 @@ public class Events : MonoBehaviour
 		{
 			StartCheckpointRace();
 			//if challenge
-			if(challengeParamter != 0)
+			if(challengeParameter != 0)
 			{
-				timeoutSeconds = challengeParamter * 60;
+				timeoutSeconds = challengeParameter * 60;
 			}
 			else
 				timeoutSeconds = 300;
@@ -184,8 +184,8 @@ public class Events : MonoBehaviour
 		{
 			int score = 2000;
 			//if challenge
-			if(challengeParamter != 0)
-				score = challengeParamter;
+			if(challengeParameter != 0)
+				score = challengeParameter;
 			
 			timeoutSeconds = 180;
 			StartCoroutine(StartScoreEvent(score));
@@ -194,8 +194,8 @@ public class Events : MonoBehaviour
 		{
 			int goal = 15;
 			//if challenge
-			if(challengeParamter != 0)
-				goal = challengeParamter;
+			if(challengeParameter != 0)
+				goal = challengeParameter;
 			timeoutSeconds = 240;
 			thisEventParameter = goal;
 			StartPickupEvent(goal);

@@ -268,9 +268,9 @@ public class GameSetup : MonoBehaviour {
 		
 		GameObject[] spawnpoints = GameObject.FindGameObjectsWithTag("Spawnpoint");
 		// Needs at least one object tagged Spawnpoint; with none, the index is out of range.
-		GameObject goopint = spawnpoints[ Random.Range(0, spawnpoints.Length) ];
-		spawnpoint = goopint.transform.position;
-		rot = goopint.transform.rotation;
+		GameObject spawnpointObject = spawnpoints[ Random.Range(0, spawnpoints.Length) ];
+		spawnpoint = spawnpointObject.transform.position;
+		rot = spawnpointObject.transform.rotation;
 
 		AddPlayer(PhotonNetwork.player, PlayerPrefs.GetString("playerName"));
 		StartCoroutine(SpawnOnNetwork(spawnpoint, rot, Garage.currentCarNr, PlayerPrefs.GetString("playerName"), true, PhotonNetwork.player));
@@ -306,7 +306,7 @@ public class GameSetup : MonoBehaviour {
 		SetPlayersCarTransform(PhotonNetwork.player, myLocalCarTransform);
 	}
 
-	private void OnPhotonPlayerDisconneced(PhotonPlayer player){
+	private void OnPhotonPlayerDisconnected(PhotonPlayer player){
 		
 
 		

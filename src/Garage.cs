@@ -265,17 +265,17 @@ public class Garage : MonoBehaviour
 	/// Linear scan for the lowest creditsCost. On equal prices the first car found wins. A cost of
 	/// 99999 or more is never chosen, which leaves 0.
 	/// </summary>
-	public int GetCheapestCarNumber(ArrayList bla)
+	public int GetCheapestCarNumber(ArrayList carNumbers)
 	{
 		int winner = 0;
-		int mem = 99999;
+		int lowestCost = 99999;
 		
-		foreach(int i in bla)
+		foreach(int i in carNumbers)
 		{
-			if(carInfo[i].creditsCost < mem)
+			if(carInfo[i].creditsCost < lowestCost)
 			{
 				winner = i;
-				mem = carInfo[i].creditsCost;
+				lowestCost = carInfo[i].creditsCost;
 			}
 		}
 		

@@ -41,16 +41,16 @@ public class MINEVELChartboost : MonoBehaviour
 
         // Zero means no time has been stored yet; a non-numeric stored value makes long.Parse
         // throw.
-        long iopportuntiyToPoll = long.Parse(PlayerPrefs.GetString("lastChartBoost", "0"));
+        long iOpportunityToPoll = long.Parse(PlayerPrefs.GetString("lastChartBoost", "0"));
         
-        Debug.Log("MINEVEL: PollChartBoost called now=" + iNow + "  before=" + iopportuntiyToPoll);
+        Debug.Log("MINEVEL: PollChartBoost called now=" + iNow + "  before=" + iOpportunityToPoll);
 
         // Example: with now at 1000 and nothing stored, the call stores 1000 - 180 = 820 and
         // returns false; a call at 1121 compares 820 < 821 and returns true.
-        if (iopportuntiyToPoll < iNow - (long)(minutesBetweenDisplay * 60))
+        if (iOpportunityToPoll < iNow - (long)(minutesBetweenDisplay * 60))
         {
             //an ad was shown before or the first one was already skipped, so show now
-            if ((iopportuntiyToPoll != 0) || (PlayerPrefs.GetString("HasIgnoredChartBoost", "0") == "1"))
+            if ((iOpportunityToPoll != 0) || (PlayerPrefs.GetString("HasIgnoredChartBoost", "0") == "1"))
                 return true;
 
             //first opportunity: skip it and allow the next one a little later
