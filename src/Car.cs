@@ -552,18 +552,16 @@ public class Car : MonoBehaviour {
 		Quaternion quat;
 		
 		if(frontWheelSteering){
-			Transform wheelFRLocal = wheelFR;
 			// More steering angle if this is high suppplies for better rotation on 0 speed
 			quat = Quaternion.LookRotation(new Vector3(steeringInput*(steeringAngle/90), 0, 1+-1*Mathf.Abs(steeringInput*(steeringAngle/90))));
 			wheelFL.localRotation = quat;
-			wheelFRLocal.localRotation = quat;
+			wheelFR.localRotation = quat;
 		}
 		if(rearWheelSteering){
-			Transform wheelBLLocal = wheelBL;
 			// Rear wheels steer opposite to the front wheels.
 			quat = Quaternion.LookRotation(new Vector3(-steeringInput*(steeringAngle/90), 0, 1+-1*Mathf.Abs(steeringInput*(steeringAngle/90))));
 			wheelBR.localRotation = quat;
-			wheelBLLocal.localRotation = quat;
+			wheelBL.localRotation = quat;
 		}
 		// Driving
 		if(frontWheelDrive || rearWheelDrive){
@@ -573,8 +571,6 @@ public class Car : MonoBehaviour {
 			// the max torque will applies when the car has a 0 speed
 			// and is reduced in steps of 1% until 100% speed is reached
 			
-			float maxTorque = this.maxTorque;
-
 			float maxMotorSpeed = this.maxMotorSpeed;
 			// We want speedboost to affect max motorspeed aswell
 			if(usingSpeedBoost){

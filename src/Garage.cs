@@ -117,8 +117,7 @@ public class Garage : MonoBehaviour
         // numbers means one reward per calendar day.
         System.TimeSpan diff = DateTime.UtcNow - new DateTime(1970, 1, 1);
         int timestamp = (int) diff.TotalSeconds; 
-		int ticks = timestamp / 86400; //tick every day
-		int currentDay = int.Parse("" + ticks);
+		int currentDay = timestamp / 86400; //tick every day
 
 		while(!APIFunctions.HasLoaded())
 			yield return 0;
@@ -251,13 +250,11 @@ public class Garage : MonoBehaviour
 			tempList.Add(i);
 		}
 		
-		int cur = end - begin - 1;
 		while(tempList.Count > 0)
 		{
 			int cheapest = GetCheapestCarNumber(tempList);
 			tempList.Remove(cheapest);
-				sortedCarList.Add(cheapest);
-			cur--;
+			sortedCarList.Add(cheapest);
 		}	
 	}
 	
@@ -511,8 +508,6 @@ public class Garage : MonoBehaviour
 		yield return StartCoroutine(SaveUnlockedCars());
 		
 
-		var dict = new Dictionary<string, string>();
-        dict.Add("NewTotalUnlockedCars", unlockedCarsAmount.ToString());
 		SpilAPI.SP.instance.TrackEventDetailed("BoughtCar", "NewTotalUnlockedCars", unlockedCarsAmount.ToString(), unlockedCarsAmount);
 		
 		

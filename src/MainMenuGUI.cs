@@ -270,11 +270,9 @@ public class MainMenuGUI : MonoBehaviour
 			Debug.Log("CHEAT CREDITS");
 		}
 		Matrix4x4 matrix = GUI.matrix;
-		float guiWidth = this.scaleWidth;
-		float guiHeight = this.scaleHeight;
 		// The GUI is drawn in a virtual scaleWidth by scaleHeight space. For example, a 1280x840
 		// screen with the 640x420 default gives a 2x scale on both axes.
-		Matrix4x4 scaleMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f * (float)Screen.width / guiWidth, 1f * (float)Screen.height / guiHeight, 1f));
+		Matrix4x4 scaleMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f * (float)Screen.width / this.scaleWidth, 1f * (float)Screen.height / this.scaleHeight, 1f));
 		GUI.matrix = scaleMatrix;
 		// Nothing is drawn until language strings are loaded.
 		if (!Language.isInitialized)
