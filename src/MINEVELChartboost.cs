@@ -37,7 +37,7 @@ public class MINEVELChartboost : MonoBehaviour
 
         DateTime dateTimeNow = DateTime.Now;
         // Ticks are 100-nanosecond units, so dividing by ten million gives whole seconds.
-        long iNow = dateTimeNow.Ticks / (long)10000000;
+        long iNow = dateTimeNow.Ticks / 10000000;
 
         // Zero means no time has been stored yet; a non-numeric stored value makes long.Parse
         // throw.
@@ -47,14 +47,14 @@ public class MINEVELChartboost : MonoBehaviour
 
         // Example: with now at 1000 and nothing stored, the call stores 1000 - 180 = 820 and
         // returns false; a call at 1121 compares 820 < 821 and returns true.
-        if (iOpportunityToPoll < iNow - (long)(minutesBetweenDisplay * 60))
+        if (iOpportunityToPoll < iNow - minutesBetweenDisplay * 60)
         {
             //an ad was shown before or the first one was already skipped, so show now
             if ((iOpportunityToPoll != 0) || (PlayerPrefs.GetString("HasIgnoredChartBoost", "0") == "1"))
                 return true;
 
             //first opportunity: skip it and allow the next one a little later
-            PlayerPrefs.SetString("lastChartBoost", (iNow - (long)((minutesBetweenDisplay - maxincrementMinutes) * 60)).ToString());
+            PlayerPrefs.SetString("lastChartBoost", (iNow - (minutesBetweenDisplay - maxincrementMinutes) * 60).ToString());
             PlayerPrefs.SetString("HasIgnoredChartBoost", "1");
         }
         return false;
@@ -68,7 +68,7 @@ public class MINEVELChartboost : MonoBehaviour
         DateTime dateTimeNow = DateTime.Now;
         // Uses the same seconds scale as PollChartBoost, so the next allowed ad is five minutes
         // after this moment.
-        long imoment = dateTimeNow.Ticks / (long)10000000;
+        long imoment = dateTimeNow.Ticks / 10000000;
 
         PlayerPrefs.SetString("lastChartBoost", imoment.ToString());
     }

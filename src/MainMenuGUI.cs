@@ -96,12 +96,12 @@ public class MainMenuGUI : MonoBehaviour
 		this.tiltInput = (PlayerPrefs.GetInt("useSlide", defaultUseSlide) != 1);
 		this.mainCamera = Camera.main;
 		this.mainCameraTransform = this.mainCamera.transform;
-		this.bgGUITexture.pixelInset = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
+		this.bgGUITexture.pixelInset = new Rect(0f, 0f, Screen.width, Screen.height);
 		MainMenuGUI.levelToLoad = 2;
 		// ChangeLevel waits 0.2s before it sets levelToLoad and bestScore. Until then the menu
 		// shows level 2 values, even when the saved level is 3.
 		base.StartCoroutine(this.ChangeLevel(PlayerPrefs.GetInt("lastLevelToLoad", 2)));
-		this.bestScore = (float)PlayerPrefs.GetInt("bestscore" + MainMenuGUI.levelToLoad, 0);
+		this.bestScore = PlayerPrefs.GetInt("bestscore" + MainMenuGUI.levelToLoad, 0);
 		// The flag is read and then cleared so that the jump to the garage on a return from a
 		// level happens only once.
 		this.isInGame = PlayerPrefs.GetInt("ChangingCarFromLevel", 0);
@@ -216,8 +216,8 @@ public class MainMenuGUI : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         // Level 3 shows the green background, and every other level shows the desert one.
         this.bgGUITexture.texture = ((to == 3) ? this.greenBGImage : this.desertBGImage);
-        this.bgGUITexture.pixelInset = new Rect(0f, 0f, (float)Screen.width, (float)Screen.height);
-        this.bestScore = (float)PlayerPrefs.GetInt("bestscore" + to, 0);
+        this.bgGUITexture.pixelInset = new Rect(0f, 0f, Screen.width, Screen.height);
+        this.bestScore = PlayerPrefs.GetInt("bestscore" + to, 0);
         PlayerPrefs.SetInt("lastLevelToLoad", to);
         MainMenuGUI.levelToLoad = to;
         this.switching = false;
@@ -272,7 +272,7 @@ public class MainMenuGUI : MonoBehaviour
 		Matrix4x4 matrix = GUI.matrix;
 		// The GUI is drawn in a virtual scaleWidth by scaleHeight space. For example, a 1280x840
 		// screen with the 640x420 default gives a 2x scale on both axes.
-		Matrix4x4 scaleMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f * (float)Screen.width / this.scaleWidth, 1f * (float)Screen.height / this.scaleHeight, 1f));
+		Matrix4x4 scaleMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f * Screen.width / this.scaleWidth, 1f * Screen.height / this.scaleHeight, 1f));
 		GUI.matrix = scaleMatrix;
 		// Nothing is drawn until language strings are loaded.
 		if (!Language.isInitialized)
@@ -281,9 +281,9 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		if (this.errorMessage != string.Empty)
 		{
-			GUI.Box(new Rect(10f, 90f, (float)(this.widthAdjustment - 20), (float)(this.heightAdjustment - 95)), "Error", this.skin.box);
-			GUI.Label(new Rect((float)(this.widthAdjustment / 2 - 90), (float)(this.heightAdjustment / 2 - 15), 180f, 50f), this.errorMessage, this.skin.label);
-			if (GUI.Button(new Rect((float)(this.widthAdjustment / 2 - 40), (float)(this.heightAdjustment / 2 + 30), 80f, 20f), "Close", this.skin.button))
+			GUI.Box(new Rect(10f, 90f, this.widthAdjustment - 20, this.heightAdjustment - 95), "Error", this.skin.box);
+			GUI.Label(new Rect(this.widthAdjustment / 2 - 90, this.heightAdjustment / 2 - 15, 180f, 50f), this.errorMessage, this.skin.label);
+			if (GUI.Button(new Rect(this.widthAdjustment / 2 - 40, this.heightAdjustment / 2 + 30, 80f, 20f), "Close", this.skin.button))
 			{
 				this.errorMessage = string.Empty;
 			}
@@ -296,18 +296,18 @@ public class MainMenuGUI : MonoBehaviour
 			{
 				// This group centres a 640x420 area. With the default adjustments of 640 and 420,
 				// both offsets are 0.
-				GUI.BeginGroup(new Rect((float)(this.widthAdjustment / 2 - 320), (float)(this.heightAdjustment / 2 - 210), 640f, 420f));
+				GUI.BeginGroup(new Rect(this.widthAdjustment / 2 - 320, this.heightAdjustment / 2 - 210, 640f, 420f));
 				int creditsOffset = 100;
-				GUI.Label(new Rect((float)(640 - this.creditsField.width), (float)(420 - this.creditsField.height - creditsOffset), (float)this.creditsField.width, (float)this.creditsField.height), this.creditsField, this.customButton);
-				SGUI.Label(new Rect(580f, (float)(392 - creditsOffset), 53f, 25f), "\\cE7C718FF" + APIFunctions.SP.GetCredits(), this.customButton);
-				SGUI.Label(new Rect(470f, (float)(389 - creditsOffset), 75f, 31f), Language.Get("MAINMENU_CRASHDRIVE_CREDITS"), this.customButton);
+				GUI.Label(new Rect(640 - this.creditsField.width, 420 - this.creditsField.height - creditsOffset, this.creditsField.width, this.creditsField.height), this.creditsField, this.customButton);
+				SGUI.Label(new Rect(580f, 392 - creditsOffset, 53f, 25f), "\\cE7C718FF" + APIFunctions.SP.GetCredits(), this.customButton);
+				SGUI.Label(new Rect(470f, 389 - creditsOffset, 75f, 31f), Language.Get("MAINMENU_CRASHDRIVE_CREDITS"), this.customButton);
 				GUI.EndGroup();
 			}
 			else
 			{
-				GUI.Label(new Rect((float)(this.widthAdjustment - this.creditsField.width), (float)(this.heightAdjustment - this.creditsField.height), (float)this.creditsField.width, (float)this.creditsField.height), this.creditsField, this.customButton);
-				SGUI.Label(new Rect((float)(this.widthAdjustment - 60), (float)(this.heightAdjustment - 28), 53f, 25f), "\\cE7C718FF" + APIFunctions.SP.GetCredits(), this.customButton);
-				SGUI.Label(new Rect((float)(this.widthAdjustment - 180 + 10), (float)(this.heightAdjustment - 31), 75f, 31f), Language.Get("MAINMENU_CRASHDRIVE_CREDITS"), this.customButton);
+				GUI.Label(new Rect(this.widthAdjustment - this.creditsField.width, this.heightAdjustment - this.creditsField.height, this.creditsField.width, this.creditsField.height), this.creditsField, this.customButton);
+				SGUI.Label(new Rect(this.widthAdjustment - 60, this.heightAdjustment - 28, 53f, 25f), "\\cE7C718FF" + APIFunctions.SP.GetCredits(), this.customButton);
+				SGUI.Label(new Rect(this.widthAdjustment - 180 + 10, this.heightAdjustment - 31, 75f, 31f), Language.Get("MAINMENU_CRASHDRIVE_CREDITS"), this.customButton);
 			}
 		}
 		// The garage draws its own GUI and returns before the menu skin is set.
@@ -321,11 +321,11 @@ public class MainMenuGUI : MonoBehaviour
 		{
 			if (MainMenuGUI.IsSmallScreen())
 			{
-				GUI.Label(new Rect((float)(this.widthAdjustment / 2 - this.CDLogo.width / 4), 0f, (float)(this.CDLogo.width / 2), (float)(this.CDLogo.height / 2)), this.CDLogo, this.customButton);
+				GUI.Label(new Rect(this.widthAdjustment / 2 - this.CDLogo.width / 4, 0f, this.CDLogo.width / 2, this.CDLogo.height / 2), this.CDLogo, this.customButton);
 			}
 			else
 			{
-				GUI.Label(new Rect((float)(this.widthAdjustment / 2 - this.CDLogo.width / 2), 10f, (float)this.CDLogo.width, (float)this.CDLogo.height), this.CDLogo, this.customButton);
+				GUI.Label(new Rect(this.widthAdjustment / 2 - this.CDLogo.width / 2, 10f, this.CDLogo.width, this.CDLogo.height), this.CDLogo, this.customButton);
 			}
 		}
 		if (this.currentMenu == "advanced")
@@ -338,7 +338,7 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		else if (this.currentMenu == "selectSPMP")
 		{
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 75f, MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 490f, 250f), new GUI.WindowFunction(this.SelectSPMPWindow), Language.Get("MAINMENU_SELECTGAMEMODE"), this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 75f, MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 490f, 250f), this.SelectSPMPWindow, Language.Get("MAINMENU_SELECTGAMEMODE"), this.skin.window);
 			if (SGUI.Button(new Rect(240f, 310f, 160f, 40f), Language.Get("MAINMENU_BACK_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
@@ -351,7 +351,7 @@ public class MainMenuGUI : MonoBehaviour
 			// frame. The default branch restores 640x420.
 			this.scaleWidth = 510f;
 			this.scaleHeight = 335f;
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 271f), new GUI.WindowFunction(this.SelectChallengeWindow), Language.Get("MAINMENU_SELECTGAMEMODE") + "                    ", this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 271f), this.SelectChallengeWindow, Language.Get("MAINMENU_SELECTGAMEMODE") + "                    ", this.skin.window);
 			if (SGUI.Button(new Rect(200f, 290f, 160f, 40f), Language.Get("MAINMENU_BACK_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
@@ -360,7 +360,7 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		else if (this.currentMenu == "selectmultiplayer")
 		{
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), new GUI.WindowFunction(this.SelectMultiplayerWindow), Language.Get("MAINMENU_SELECTGAMEMODE"), this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), this.SelectMultiplayerWindow, Language.Get("MAINMENU_SELECTGAMEMODE"), this.skin.window);
 			if (SGUI.Button(new Rect(240f, 310f, 160f, 40f), Language.Get("MAINMENU_BACK_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
@@ -386,7 +386,7 @@ public class MainMenuGUI : MonoBehaviour
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
 			}
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), new GUI.WindowFunction(this.CreditsWindow), Language.Get("MAINMENU_CREDITS_BUTTON"), this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), this.CreditsWindow, Language.Get("MAINMENU_CREDITS_BUTTON"), this.skin.window);
 		}
 		else if (this.currentMenu == "options")
 		{
@@ -397,7 +397,7 @@ public class MainMenuGUI : MonoBehaviour
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
 			}
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), new GUI.WindowFunction(this.OptionsWindow), Language.Get("MAINMENU_OPTIONS_BUTTON") + "                                     ", this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), this.OptionsWindow, Language.Get("MAINMENU_OPTIONS_BUTTON") + "                                     ", this.skin.window);
 		}
 		else if (this.currentMenu == "cdcredits")
 		{
@@ -407,12 +407,12 @@ public class MainMenuGUI : MonoBehaviour
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
 			}
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), new GUI.WindowFunction(this.CrashdriveCreditsWindow), Language.Get("MAINMENU_CRASHDRIVE_CREDITS2"), this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), this.CrashdriveCreditsWindow, Language.Get("MAINMENU_CRASHDRIVE_CREDITS2"), this.skin.window);
 		}
 		else if (this.currentMenu == "needslogin")
 		{
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), new GUI.WindowFunction(this.NeedLoginWindow), Language.Get("MAINMENU_WELCOME"), this.skin.window);
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment / 2 - 80), (float)(this.heightAdjustment - 40), 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), this.NeedLoginWindow, Language.Get("MAINMENU_WELCOME"), this.skin.window);
+			if (SGUI.Button(new Rect(this.widthAdjustment / 2 - 80, this.heightAdjustment - 40, 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
@@ -420,13 +420,13 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		else if (this.currentMenu == "welcomescreen")
 		{
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), new GUI.WindowFunction(this.WelcomeWindow), Language.Get("MAINMENU_WELCOME"), this.skin.window);
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment / 2 - 80 - 150), MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), this.WelcomeWindow, Language.Get("MAINMENU_WELCOME"), this.skin.window);
+			if (SGUI.Button(new Rect(this.widthAdjustment / 2 - 80 - 150, MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
 			}
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment / 2 - 80 + 150), MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_UNLOCK_CARS"), this.skin.button))
+			if (SGUI.Button(new Rect(this.widthAdjustment / 2 - 80 + 150, MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_UNLOCK_CARS"), this.skin.button))
 			{
 				this.playClickSound();
 				this.SwitchMenu("garage");
@@ -434,13 +434,13 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		else if (this.currentMenu == "welcomeback")
 		{
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), new GUI.WindowFunction(this.WelcomeBackWindow), Language.Get("MAINMENU_WELCOMEBACK"), this.skin.window);
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment / 2 - 80 - 150), MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth(), MainMenuGUI.ZeroOrCenterGUIHeight() + 50f, 640f, 250f), this.WelcomeBackWindow, Language.Get("MAINMENU_WELCOMEBACK"), this.skin.window);
+			if (SGUI.Button(new Rect(this.widthAdjustment / 2 - 80 - 150, MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_CONTINUE_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
 				this.SwitchMenu(string.Empty);
 			}
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment / 2 - 80 + 150), MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_UNLOCK_CARS"), this.skin.button))
+			if (SGUI.Button(new Rect(this.widthAdjustment / 2 - 80 + 150, MainMenuGUI.ZeroOrCenterGUIHeight() + 290f, 160f, 40f), Language.Get("MAINMENU_UNLOCK_CARS"), this.skin.button))
 			{
 				this.playClickSound();
 				this.SwitchMenu("garage");
@@ -451,7 +451,7 @@ public class MainMenuGUI : MonoBehaviour
 			// The camera angle is forced every frame while this menu is open. The Back button
 			// restores the main menu angle of 18, -4.
 			this.mainCameraTransform.localEulerAngles = new Vector3(14f, 20f, this.mainCameraTransform.localEulerAngles.z);
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 75f, MainMenuGUI.ZeroOrCenterGUIHeight() + 5f, 490f, 125f), new GUI.WindowFunction(this.NotEnoughCreditsWindow), Language.Get("MAINMENU_NOTENOUGHCREDITSTITLE"), this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 75f, MainMenuGUI.ZeroOrCenterGUIHeight() + 5f, 490f, 125f), this.NotEnoughCreditsWindow, Language.Get("MAINMENU_NOTENOUGHCREDITSTITLE"), this.skin.window);
 			if (SGUI.Button(new Rect(120f, 350f, 160f, 40f), Language.Get("MAINMENU_BACK_BUTTON"), this.skin.button))
 			{
 				this.mainCameraTransform.localEulerAngles = new Vector3(18f, -4f, this.mainCameraTransform.localEulerAngles.z);
@@ -462,7 +462,7 @@ public class MainMenuGUI : MonoBehaviour
 		{
 			this.scaleWidth = 510f;
 			this.scaleHeight = 335f;
-			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), new GUI.WindowFunction(this.SelectLevelWindow), " Select level                                  ", this.skin.window);
+			SGUI.Window(0, new Rect(MainMenuGUI.ZeroOrCenterGUIWidth() + 10f, MainMenuGUI.ZeroOrCenterGUIHeight() + 20f, 490f, 250f), this.SelectLevelWindow, " Select level                                  ", this.skin.window);
 			if (SGUI.Button(new Rect(175f, 290f, 160f, 40f), Language.Get("MAINMENU_BACK_BUTTON"), this.skin.button))
 			{
 				this.playClickSound();
@@ -473,8 +473,8 @@ public class MainMenuGUI : MonoBehaviour
 		{
 			this.scaleWidth = 640f;
 			this.scaleHeight = 420f;
-			GUI.Label(new Rect(0f, (float)(this.heightAdjustment - this.menuButtons.height), (float)this.menuButtons.width, (float)this.menuButtons.height), this.menuButtons, this.customButton);
-			if (GUI.Button(new Rect((float)(this.widthAdjustment - this.changeCarButton.width + 4), (float)(this.heightAdjustment - this.changeCarButton.height - 43), (float)this.changeCarButton.width, (float)this.changeCarButton.height), this.changeCarButton, this.customButton))
+			GUI.Label(new Rect(0f, this.heightAdjustment - this.menuButtons.height, this.menuButtons.width, this.menuButtons.height), this.menuButtons, this.customButton);
+			if (GUI.Button(new Rect(this.widthAdjustment - this.changeCarButton.width + 4, this.heightAdjustment - this.changeCarButton.height - 43, this.changeCarButton.width, this.changeCarButton.height), this.changeCarButton, this.customButton))
 			{
 				this.playClickSound();
 				this.SwitchMenu("garage");
@@ -494,11 +494,11 @@ public class MainMenuGUI : MonoBehaviour
 			string unlockedText = Language.Get("GARAGE_UNLOCKED");
 			unlockedText = unlockedText.Replace("${X}", this.garage.unlockedCarsAmount + string.Empty);
 			unlockedText = unlockedText.Replace("${TOTAL}", this.garage.GetTotalCars() + string.Empty);
-			SGUI.Label(new Rect((float)(this.widthAdjustment - 200 - 190), (float)(this.heightAdjustment - 30), 210f, 28f), unlockedText, this.skin.label);
-			if (SGUI.Button(new Rect((float)(this.widthAdjustment - 124 - 105), (float)(this.heightAdjustment - 75 - 5), 300f, 28f), Language.Get("MAINMENU_CHANGECAR"), this.customButton))
+			SGUI.Label(new Rect(this.widthAdjustment - 200 - 190, this.heightAdjustment - 30, 210f, 28f), unlockedText, this.skin.label);
+			if (SGUI.Button(new Rect(this.widthAdjustment - 124 - 105, this.heightAdjustment - 75 - 5, 300f, 28f), Language.Get("MAINMENU_CHANGECAR"), this.customButton))
 			{
 			}
-			if (SGUI.Button(new Rect(65f, (float)(this.heightAdjustment - 282), 200f, 30f), Language.Get("MAINMENU_PLAYNOW_BUTTON"), this.customButton))
+			if (SGUI.Button(new Rect(65f, this.heightAdjustment - 282, 200f, 30f), Language.Get("MAINMENU_PLAYNOW_BUTTON"), this.customButton))
 			{
 				this.playClickSound();
 				this.SwitchMenu("selectlevel");
@@ -569,9 +569,9 @@ public class MainMenuGUI : MonoBehaviour
 		// The On and Off toggles form a radio pair on AudioListener.volume, so the volume is only
 		// ever set to 0 or 1 here. Any other stored value stays only until the next repaint of
 		// this window.
-		AudioListener.volume = (float)((!GUI.Toggle(new Rect(130f, 99f, 100f, 60f), AudioListener.volume > 0f, string.Empty)) ? 0 : 1);
+		AudioListener.volume = (!GUI.Toggle(new Rect(130f, 99f, 100f, 60f), AudioListener.volume > 0f, string.Empty)) ? 0 : 1;
 		SGUI.Label(new Rect(160f, 94f, 33f, 60f), "On", this.skin.label);
-		AudioListener.volume = (float)((!GUI.Toggle(new Rect(250f, 99f, 100f, 60f), AudioListener.volume <= 0f, string.Empty)) ? 1 : 0);
+		AudioListener.volume = (!GUI.Toggle(new Rect(250f, 99f, 100f, 60f), AudioListener.volume <= 0f, string.Empty)) ? 1 : 0;
 		SGUI.Label(new Rect(275f, 94f, 45f, 60f), "Off", this.skin.label);
 		// GUI.changed also catches the Off toggle, so a click on either one is saved.
 		if (GUI.changed)
@@ -654,25 +654,25 @@ public class MainMenuGUI : MonoBehaviour
 		}
 		Texture2D challengeStatusImage = this.GetChallengeStatusImage(MainMenuGUI.levelToLoad, chalNr);
 		// A locked challenge still draws its button, but a click on it is ignored.
-		if (SGUI.Button(new Rect((float)xPos, (float)yPos, 40f, 30f), sizeFix + chalPar + sizeFix, this.skin.button) && challengeStatusImage != this.lockImage)
+		if (SGUI.Button(new Rect(xPos, yPos, 40f, 30f), sizeFix + chalPar + sizeFix, this.skin.button) && challengeStatusImage != this.lockImage)
 		{
 			this.playClickSound();
 			// Challenges run with events on, so RUNEVENTS must be set before the scene loads.
 			GameSetup.RUNEVENTS = true;
 			this.StartChallenge(chalNr, chalPar);
 		}
-		GUI.Label(new Rect((float)(xPos + 20), (float)yPos, (float)this.lockImage.width * 0.5f, (float)this.lockImage.height * 0.5f), challengeStatusImage, this.customButton);
+		GUI.Label(new Rect(xPos + 20, yPos, this.lockImage.width * 0.5f, this.lockImage.height * 0.5f), challengeStatusImage, this.customButton);
 		// Only the last challenge of each row, 3, 6 and 9, shows a trophy, and it is lit once that
 		// challenge is completed.
 		if (chalNr % 3 == 0)
 		{
 			if (this.CompletedChallenge(MainMenuGUI.levelToLoad, chalNr))
 			{
-				GUI.Label(new Rect(385f, (float)yPos, (float)this.trophyImage.width, (float)this.trophyImage.height), this.trophyImage, this.customButton);
+				GUI.Label(new Rect(385f, yPos, this.trophyImage.width, this.trophyImage.height), this.trophyImage, this.customButton);
 			}
 			else
 			{
-				GUI.Label(new Rect(385f, (float)yPos, (float)this.trophyLockedImage.width, (float)this.trophyLockedImage.height), this.trophyLockedImage, this.customButton);
+				GUI.Label(new Rect(385f, yPos, this.trophyLockedImage.width, this.trophyLockedImage.height), this.trophyLockedImage, this.customButton);
 			}
 		}
 	}
@@ -714,18 +714,18 @@ public class MainMenuGUI : MonoBehaviour
 		SGUI.Label(new Rect(15f, 45f, 220f, 40f), Language.Get("MAINMENU_CHALLENGES_ORSELECT"), this.skin.label);
 		SGUI.Label(new Rect(250f, 50f, 220f, 30f), Language.Get("MAINMENU_HIGHSCORE").Replace("${X}", this.completedChallenges + string.Empty).Replace("${Y}", this.totalChallenges + string.Empty), this.skin.label);
 		int rowY = 75;
-		SGUI.Label(new Rect(15f, (float)(rowY + 10), 135f, 30f), Language.Get("MAINMENU_CHALLENGES_COINS"), this.skin.label);
+		SGUI.Label(new Rect(15f, rowY + 10, 135f, 30f), Language.Get("MAINMENU_CHALLENGES_COINS"), this.skin.label);
 		this.ChallengeGUI(1, 15, 175, rowY, " ");
 		this.ChallengeGUI(2, 25, 250, rowY, " ");
 		this.ChallengeGUI(3, 35, 325, rowY, " ");
 		rowY += 40;
-		SGUI.Label(new Rect(15f, (float)(rowY + 15), 135f, 30f), Language.Get("MAINMENU_CHALLENGES_CP"), this.skin.label);
-		SGUI.Label(new Rect(15f, (float)(rowY + 10 + 25), 125f, 22f), Language.Get("MAINMENU_MINUTES"), this.skin.label);
+		SGUI.Label(new Rect(15f, rowY + 15, 135f, 30f), Language.Get("MAINMENU_CHALLENGES_CP"), this.skin.label);
+		SGUI.Label(new Rect(15f, rowY + 10 + 25, 125f, 22f), Language.Get("MAINMENU_MINUTES"), this.skin.label);
 		this.ChallengeGUI(4, 4, 175, rowY + 5, " ");
 		this.ChallengeGUI(5, 3, 250, rowY + 5, " ");
 		this.ChallengeGUI(6, 2, 325, rowY + 5, " ");
 		rowY += 40;
-		SGUI.Label(new Rect(15f, (float)(rowY + 20), 135f, 25f), Language.Get("MAINMENU_CHALLENGES_SCORE"), this.skin.label);
+		SGUI.Label(new Rect(15f, rowY + 20, 135f, 25f), Language.Get("MAINMENU_CHALLENGES_SCORE"), this.skin.label);
 		this.ChallengeGUI(7, 1000, 175, rowY + 10, string.Empty);
 		this.ChallengeGUI(8, 2000, 250, rowY + 10, string.Empty);
 		this.ChallengeGUI(9, 3000, 325, rowY + 10, string.Empty);
