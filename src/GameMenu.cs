@@ -354,11 +354,11 @@ public class GameMenu : MonoBehaviour
 			CloseMenu();
 		}
         
-		GUI.DrawTexture(new Rect(0, 135, 480, 185), helpImageFooter, ScaleMode.StretchToFill);
+		GUI.DrawTexture(new Rect(0, 135, guiDesignWidth, 185), helpImageFooter, ScaleMode.StretchToFill);
         
 		if(Car.useSlideControl)
-			GUI.DrawTexture(new Rect(0, 0, 480, 155), helpImage2);
+			GUI.DrawTexture(new Rect(0, 0, guiDesignWidth, 155), helpImage2);
 		else
-			GUI.DrawTexture(new Rect(0, 0, 480, 155), helpImage3);
+			GUI.DrawTexture(new Rect(0, 0, guiDesignWidth, 155), helpImage3);
 	}
 }
